@@ -20,7 +20,9 @@ namespace Tortabex.Deployment.OSAL
         /// </summary>
         Modifiy     =   2,
         ReInstall   =   4,
-        All         =   7
+        All         =   7,
+        Uninstall   =   UnInstall,
+        Modify      =   Modifiy
     }
 }
 

@@ -312,6 +312,16 @@ namespace Tortabex.Deployment.Assistant
       );
     }
     /// <summary>
+    /// Start the update of the installed main product: the installation removes an older
+    /// installed version first, then installs this one
+    /// </summary>
+    /// <param name="async"></param>
+    /// <param name="completionHandler"></param>
+    public virtual void UpdateExecute(bool async = true, ProcessCompletionEventHandler completionHandler = null)
+    {
+      InstallExecute(async, completionHandler);
+    }
+    /// <summary>
     /// Execute a specific process defined by the calling application about MainProduct Modification
     /// </summary>
     /// <param name="action">Target process</param>

@@ -8,7 +8,9 @@ namespace Tortabex.Deployment.Assistant
   {
     Install,
     UnInstall,
-    Update
+    Update,
+    Modify = Update,
+    Maintenance = Update
   }
 
 }

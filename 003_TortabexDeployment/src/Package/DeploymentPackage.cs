@@ -1,6 +1,5 @@
 using System;
 using Tortabex.Data.Models;
-using Tortabex.Data.Settings;
 using Tortabex.Data;
 using Tortabex.Deployment.Package.Products;
 using Tortabex.Deployment.Common.Data;

@@ -12,6 +12,18 @@ namespace Tortabex.Deployment.OSAL.IO
 		/// <summary>
 		/// THe path is a access pointer within registration directory
 		/// </summary>
-        Registry = 0x00000001
+        Registry = 0x00000001,
+		/// <summary>
+		/// Same as FileSystem: a path of the file system
+		/// </summary>
+        UnixStyle = FileSystem,
+		/// <summary>
+		/// Same as Registry: a path within the registration hive
+		/// </summary>
+        UnixStyleHive = Registry,
+		/// <summary>
+		/// Same as FileSystem: an absolute path of the file system
+		/// </summary>
+        AbsolutePath = FileSystem
     }
 }

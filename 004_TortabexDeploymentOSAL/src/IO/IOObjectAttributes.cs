@@ -27,7 +27,17 @@ namespace Tortabex.Deployment.OSAL.IO
         /// <summary>
         /// set file readonly.
         /// </summary>
-		ReadOnly	= 0x00000008
+		ReadOnly	= 0x00000008,
+
+        /// <summary>
+        /// set file archive flag.
+        /// </summary>
+		Archive	= 0x00000010,
+
+        /// <summary>
+        /// Same as Normal: a plain file system object.
+        /// </summary>
+		FileSystemObject = Normal
 	}
 
 

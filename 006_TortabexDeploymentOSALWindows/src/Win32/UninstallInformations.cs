@@ -13,7 +13,6 @@ namespace Tortabex.Deployment.OSAL.Windows.Win32
     using Tortabex.Deployment.Package;
     using Tortabex.Deployment.Package.Products;
     using Tortabex.Deployment.RuntimeManager;
-    using Tortabex.Deployment.PackageFactory.Products;
 
     #endregion
 

@@ -7,6 +7,9 @@ namespace Tortabex.Deployment.WizardWorkflows.Wizard
   {
     Delete = 0,
     ModifyInstalledComponents,
-    ReInstall
+    ReInstall,
+    Component_UnInstallOnly_UnInstallMode = Delete,
+    Component_UnInstallOnly_ModifyMode = ModifyInstalledComponents,
+    Component_UnInstallOnly_ReInstallMode = ReInstall
   }
 }

@@ -1,5 +1,4 @@
 using System;
-using Tortabex.Data.Common;
 
 namespace Tortabex.Deployment.Common.Exceptions
 {

@@ -20,7 +20,6 @@ using Tortabex.Deployment.Package.Installers.Medias.Providers;
 using Tortabex.Deployment.OSAL.IO.Compression;
 using Tortabex.Deployment.Installers.Medias;
 using Tortabex.Deployment.Installers.Sequencing;
-using Tortabex.Data.Common;
 using File = Tortabex.Deployment.Package.Files.File;
 
 namespace Tortabex.Deployment.Installers.Content

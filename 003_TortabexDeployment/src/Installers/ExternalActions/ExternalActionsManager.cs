@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Tortabex.Deployment.Common;
-using Tortabex.FileSystem;
 using Tortabex.Deployment.Package.Objects;
 using Tortabex.Deployment.Package.AssemblyPacks;
 using Tortabex.Deployment.Package.ExternalAssemblyActions;

@@ -7,7 +7,14 @@ namespace Tortabex.Deployment.Installers.Packages
   public enum ProductSourceMode
   {
     Source,
-    Insalled
+    Insalled,
+    Instance = Insalled,
+    Installation = Source,
+    AlwaysInLocal = Insalled,
+    AlwaysOutLocal = Source,
+    Original = Source,
+    Default = Source,
+    InstalledProduct = Insalled
   }
 
 }

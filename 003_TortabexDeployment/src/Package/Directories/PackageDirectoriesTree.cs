@@ -1,9 +1,6 @@
 using System;
 using Tortabex.Data;
 using Tortabex.Data.Models;
-using Tortabex.Data.Models.Common;
-using Tortabex.Data.DataBase;
-using Tortabex.Data.Common;
 using Tortabex.Deployment.Package.Installers;
 using Tortabex.Deployment.Package.Objects;
 using Tortabex.Deployment.Package.Components;

@@ -22,6 +22,10 @@ namespace Tortabex.Deployment.Package.Medias
     /// <summary>
     /// Vers un fichier dynamique externe
     /// </summary>
-    ExternalPlugin
+    ExternalPlugin,
+    /// <summary>
+    /// Identique à Embedded
+    /// </summary>
+    Archive = Embedded
   }
 }

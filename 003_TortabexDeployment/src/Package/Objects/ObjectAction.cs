@@ -21,6 +21,10 @@ namespace Tortabex.Deployment.Package.Objects
     /// <summary>
     /// Retirer la propriété indépendemment de sa présence actuelle dans le registry de l'ordinateur
     /// </summary>
-    Delete
+    Delete,
+    /// <summary>
+    /// Mettre à jour la propriété
+    /// </summary>
+    Update
   }
 }

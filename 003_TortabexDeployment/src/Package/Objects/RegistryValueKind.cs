@@ -33,7 +33,13 @@ namespace Tortabex.Deployment.Package.Objects
     /// <summary>
     /// The data is a 64 - bit number
     /// </summary>
-    QWord = 11
+    QWord = 11,
+
+    Bin = Binary,
+    Int32 = DWord,
+    Strings = MultiString,
+    Int64 = QWord,
+    None = Unknown
   }
 
 }

@@ -18,6 +18,11 @@ namespace Tortabex.Deployment.OSAL.IO.Compression
 		/// <summary>
 		/// Zlib System.IO class
 		/// </summary>
-		Deflate = 2
+		Deflate = 2,
+
+		/// <summary>
+		/// Same as None
+		/// </summary>
+		NoCompression = None
 	}
 }

@@ -5,10 +5,6 @@ using System.Windows.Forms;
 using Tortabex.Deployment;
 using Tortabex.Deployment.OSAL;
 using Tortabex.Deployment.Package;
-using Tortabex.Deployment.Informations;
-using Tortabex.Deployment.Executable;
-using Tortabex.Deployment.Executable.XDriverAPI;
-using Tortabex.Deployment.Installers.Abstracts;
 using Tortabex.Deployment.RuntimeManager;
 using Tortabex.Deployment.RuntimeManager.Client;
 

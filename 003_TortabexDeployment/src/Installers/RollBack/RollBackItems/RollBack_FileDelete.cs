@@ -7,7 +7,6 @@ using Tortabex.Deployment.OSAL;
 using Tortabex.Deployment.Installers.Packages;
 using Tortabex.Deployment.Installers.Medias;
 using Tortabex.Deployment.Package.Objects;
-using Tortabex.Deployment.Package.Installers.Directories;
 
 namespace Tortabex.Deployment.Installers.RollBack.RollBackItems
 {

@@ -1,7 +1,6 @@
 using Tortabex.Deployment.Package.Installers.Medias.Providers.Embeded;
 using Tortabex.Data;
 using Tortabex.Data.Models;
-using Tortabex.Data.IO;
 using System;
 using Tortabex.Deployment.Common;
 

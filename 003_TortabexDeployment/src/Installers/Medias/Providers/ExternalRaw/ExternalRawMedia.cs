@@ -1,4 +1,3 @@
-using Tortabex.Deployment.Common.Compression;
 using Tortabex.Deployment.Package.Installers.Medias.Providers.Embeded;
 using System;
 using System.IO;
