@@ -4,25 +4,6 @@ using System.Reflection;
 
 namespace Tortabex.Deployment.OSAL.Windows.Uninstaller
 {
-    #region Produit
-
-    #region Enumeration
-
-
-    enum UnInstallerProductAction
-    {
-        Delete = 1,
-        Modify,
-        ReInstall
-    }
-
-    #endregion
-
-
-
-
-    #endregion
-
     /// <summary>
     /// The trailer appended to the executable is the V1 header followed by PayloadSize and
     /// TotalSize as two Int64 values, so it can be found by reading backwards from the end of the
