@@ -7,7 +7,7 @@ namespace Tortabex.Deployment.OSAL.MonoLinux
     public class ProviderClass : Tortabex.Deployment.OSAL.Windows.ProviderClass
     {
         public ProviderClass()
-            : base(new RegistrationProvider())
+            : base(new MonoLinuxRegistrationProvider())
         {
         }
 
@@ -19,7 +19,7 @@ namespace Tortabex.Deployment.OSAL.MonoLinux
         /// <summary>
         /// The Windows registration provider without the shell32 refresh and the batch file.
         /// </summary>
-        class RegistrationProvider : Tortabex.Deployment.OSAL.Windows.Providers.RegistrationProvider
+        class MonoLinuxRegistrationProvider : Tortabex.Deployment.OSAL.Windows.Providers.RegistrationProvider
         {
             /// <summary>
             /// There is no shell to refresh.
