@@ -1,6 +1,15 @@
 using System;
 using System.IO;
+using System.Text;
+using Microsoft.Win32;
 using Tortabex.Deployment.Assistant;
+using Tortabex.Deployment.Common.Exceptions;
+using Tortabex.Deployment.Installers.Medias.Providers.ExternalArchive;
+using Tortabex.Deployment.Installers.Medias.Providers.ExternalRaw;
+using Tortabex.Deployment.OSAL;
+using Tortabex.Deployment.Package.Installers.Medias.Providers;
+using Tortabex.Deployment.Package.Medias;
+using Tortabex.Deployment.RuntimeManager;
 using Tortabex.Deployment.UI;
 using Xunit;
 
@@ -13,23 +22,127 @@ namespace Tortabex.Tests
     /// </summary>
     public class InstallTests
     {
-        static bool Run(string packagePath)
+        internal static bool Install(string packagePath)
         {
-            var setup = new SetupManager(packagePath, Path.GetDirectoryName(packagePath), new NullUIProvider());
+            return Run(new SetupManager(packagePath, Path.GetDirectoryName(packagePath), new NullUIProvider()));
+        }
+
+        internal static bool Run(SetupManager setup)
+        {
             try { return setup.UIRun(); }
             finally { setup.UnInitialize(); }
         }
 
-        [Fact]
-        public void InstallWritesTheFilesAndRegistersTheProduct()
+        internal static RegistryKey UninstallEntry(Guid productGuid)
         {
-            var package = new TestPackage(Sandbox.NewFolder(), Guid.NewGuid(), new Version(1, 0));
-            package.AddFile(package.Component.Directories.Root, "readme.txt", "hello");
-            var path = package.Save();
+            return Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Uninstall\" + productGuid.ToString("B"));
+        }
 
-            Assert.True(Run(path));
+        internal static TestPackage NewPackage(Version version, Guid? productGuid = null)
+        {
+            var package = new TestPackage(Sandbox.NewFolder(), productGuid ?? Guid.NewGuid(), version);
+            package.AddFile(package.Component.Directories.Root, "readme.txt", "version " + version);
+            return package;
+        }
 
-            Assert.Equal("hello", File.ReadAllText(Path.Combine(package.TargetPath, "readme.txt")));
+        [Fact]
+        public void InstallWritesTheFilesAndRegistersTheProductThenUninstallRemovesThem()
+        {
+            var package = NewPackage(new Version(1, 0));
+            package.AddFile(package.Component.Directories.Root.Child("bin"), "app.txt", "app");
+            package.Component.Directories.Root.Child("bin").TargetPath = "{TargetPath}/bin";
+            Assert.True(Install(package.Save()));
+
+            Assert.Equal("version 1.0", File.ReadAllText(Path.Combine(package.TargetPath, "readme.txt")));
+            Assert.Equal("app", File.ReadAllText(Path.Combine(package.TargetPath, "bin", "app.txt")));
+            var registration = OSALProvider.PlatformProvider.RegistrationProvider;
+            Assert.True(registration.IsProductRegistered(package.ProductGuid));
+            var infos = registration.GetRegisteredInfos(package.ProductGuid);
+            Assert.True(File.Exists(Path.Combine(infos.RuntimeInstanceFolder, "Product.spkg")));
+            Assert.True(File.Exists(infos.CmdLine_Delete));
+            Assert.True(DeploymentRuntimeManager.GetManager(false).IsInstalled(DeploymentRuntimeManager.CurrentRuntimeVersion));
+            using (var entry = UninstallEntry(package.ProductGuid))
+                Assert.Equal(infos.CmdLine_Delete, entry.GetValue("UninstallString"));
+
+            Assert.True(Run(new SetupManager(package.ProductGuid, new NullUIProvider())));
+
+            Assert.False(Directory.Exists(package.TargetPath));
+            Assert.False(registration.IsProductRegistered(package.ProductGuid));
+            Assert.False(Directory.Exists(infos.RuntimeInstanceFolder));
+            Assert.Null(UninstallEntry(package.ProductGuid));
+        }
+
+        [Fact]
+        public void AnOlderInstalledVersionIsReplacedAndANewerOneIsKept()
+        {
+            var productGuid = Guid.NewGuid();
+            var first = NewPackage(new Version(1, 0), productGuid);
+            first.AddFile(first.Component.Directories.Root, "old.txt", "only in 1.0");
+            Assert.True(Install(first.Save()));
+
+            var second = NewPackage(new Version(2, 0), productGuid);
+            Assert.True(Install(second.Save()));
+
+            Assert.Equal("version 2.0", File.ReadAllText(Path.Combine(second.TargetPath, "readme.txt")));
+            Assert.False(File.Exists(Path.Combine(second.TargetPath, "old.txt")));
+            Assert.Equal(new Version(2, 0), OSALProvider.PlatformProvider.RegistrationProvider.GetRegisteredInfos(productGuid).Version);
+
+            Assert.Throws<SuperiorVersionOfInstalledProductException>(() => Install(first.Path));
+            Assert.Equal("version 2.0", File.ReadAllText(Path.Combine(second.TargetPath, "readme.txt")));
+        }
+
+        static void Write(IMedia media, string elementId, string content)
+        {
+            using (var blob = media[elementId, true].OpenBlob(true))
+            {
+                var bytes = Encoding.UTF8.GetBytes(content);
+                blob.Write(bytes, 0, bytes.Length);
+            }
+            media.Flush();
+            media.UnLoad();
+        }
+
+        [Fact]
+        public void FilesOfExternalMediasBesideThePackageAreInstalled()
+        {
+            var package = NewPackage(new Version(1, 0));
+            var folder = Path.GetDirectoryName(package.Path);
+            var archive = package.Product.Medias[Guid.NewGuid()];
+            archive.MediaType = MediaType.ExternalArchive;
+            archive.PropertiesKey["archive"].setValue("media.arc");
+            Write(new ExternalArchiveMedia(Path.Combine(folder, "media.arc"), false, archive.MediaId), "a", "from the archive");
+            var raw = package.Product.Medias[Guid.NewGuid()];
+            raw.MediaType = MediaType.ExternalRaw;
+            raw.PropertiesKey["archive_dir"].setValue("raw");
+            Write(new ExternalRawMedia(Path.Combine(folder, "raw"), false, raw.MediaId), "b", "from the raw folder");
+            foreach (var media in new[] { archive, raw })
+            {
+                var file = package.Component.Directories.Root.Files[media.MediaType + ".txt"];
+                file.Data.MediaId = media.MediaId;
+                file.Data.ElementId = media == archive ? "a" : "b";
+            }
+            Assert.True(File.Exists(Path.Combine(folder, "raw", "Index.dat")));
+
+            Assert.True(Install(package.Save()));
+
+            Assert.Equal("from the archive", File.ReadAllText(Path.Combine(package.TargetPath, "ExternalArchive.txt")));
+            Assert.Equal("from the raw folder", File.ReadAllText(Path.Combine(package.TargetPath, "ExternalRaw.txt")));
+        }
+
+        [Fact]
+        public void AnInstallThatFailsPartWayIsRolledBack()
+        {
+            var package = NewPackage(new Version(1, 0));
+            var broken = package.Component.Directories.Root.Child("data").Files["broken.txt"];
+            package.Component.Directories.Root.Child("data").TargetPath = "{TargetPath}/data";
+            broken.Data.MediaId = package.Media.MediaId;
+            broken.Data.ElementId = "not in the media";
+
+            Assert.False(Install(package.Save()));
+
+            Assert.False(Directory.Exists(package.TargetPath));
+            Assert.False(OSALProvider.PlatformProvider.RegistrationProvider.IsProductRegistered(package.ProductGuid));
+            Assert.Null(UninstallEntry(package.ProductGuid));
         }
     }
 }
