@@ -1,14 +1,19 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Text;
 using Microsoft.Win32;
 using Tortabex.Deployment.Assistant;
 using Tortabex.Deployment.Common.Exceptions;
+using Tortabex.Deployment.ExternalActions;
+using Tortabex.Deployment.Installers.Packages;
 using Tortabex.Deployment.Installers.Medias.Providers.ExternalArchive;
 using Tortabex.Deployment.Installers.Medias.Providers.ExternalRaw;
 using Tortabex.Deployment.OSAL;
 using Tortabex.Deployment.Package.Installers.Medias.Providers;
+using Tortabex.Deployment.Package.Components;
 using Tortabex.Deployment.Package.Medias;
+using Tortabex.Deployment.Package.Objects;
 using Tortabex.Deployment.RuntimeManager;
 using Tortabex.Deployment.UI;
 using Xunit;
@@ -143,6 +148,63 @@ namespace Tortabex.Tests
             Assert.False(Directory.Exists(package.TargetPath));
             Assert.False(OSALProvider.PlatformProvider.RegistrationProvider.IsProductRegistered(package.ProductGuid));
             Assert.Null(UninstallEntry(package.ProductGuid));
+        }
+
+        [Fact]
+        public void TheConditionsAndCustomActionsOfAnAssemblyPackInThePackageRun()
+        {
+            var package = NewPackage(new Version(1, 0));
+            var pack = package.Product.ExternalAssemblies["actions"];
+            pack.MainAssemblyName = "Tortabex.Tests.dll";
+            var item = pack["Tortabex.Tests.dll"];
+            item.LocalRelativePath = "Tortabex.Tests.dll";
+            item.ClrLoad = true;
+            package.AddElement(item.Data, File.ReadAllBytes(typeof(InstallTests).Assembly.Location));
+            package.Product.Conditions["condition"].NewReference().AssemblyPackId = "actions";
+            package.Product.CustomActions["action"].NewReference().AssemblyPackId = "actions";
+            package.Component.Directories.Root.Files["readme.txt"].Events.CustomActionId_AfterInstall = "action";
+            var skipped = package.AddComponent(package.Product.Features.Root.Child("full"));
+            skipped.ComponentName = "skipped";
+            skipped.InstallationConditionId = "condition";
+            package.AddFile(skipped.Directories.Root, "skipped.txt", "not installed");
+
+            Assert.True(Install(package.Save()));
+
+            Assert.Equal("installed readme.txt", File.ReadAllText(Path.Combine(package.TargetPath, "action.log")));
+            Assert.False(File.Exists(Path.Combine(package.TargetPath, "skipped.txt")));
+        }
+
+        [Fact]
+        public void TheInstalledLauncherLoadsTheRuntimeAndRemovesTheProduct()
+        {
+            var package = NewPackage(new Version(1, 0));
+            Assert.True(Install(package.Save()));
+            var launcher = OSALProvider.PlatformProvider.RegistrationProvider.GetRegisteredInfos(package.ProductGuid).CmdLine_Delete;
+
+            var start = new ProcessStartInfo("mono", "\"" + launcher + "\"") { UseShellExecute = false, WorkingDirectory = Path.GetDirectoryName(launcher) };
+            using (var process = Process.Start(start))
+                Assert.True(process.WaitForExit(120000));
+
+            Assert.False(File.Exists(Path.Combine(package.TargetPath, "readme.txt")));
+            Assert.False(OSALProvider.PlatformProvider.RegistrationProvider.IsProductRegistered(package.ProductGuid));
+        }
+    }
+
+    /// <summary>
+    /// A package author's actions, shipped in the package as an assembly pack: the condition
+    /// refuses the component named "skipped", the action logs the file it follows.
+    /// </summary>
+    [DeploymentClass]
+    public class PackageAuthorActions : IExternalConditionsProvider, IExternalCustomActionsProvider
+    {
+        public void ResolveCondition(string customValue, ProductInstallationPackage product, ObjectAction action, object conditionObject, ref bool result)
+        {
+            result = ((Component)conditionObject).ComponentName != "skipped";
+        }
+
+        public void ExecuteCustomAction(string customValue, ProductInstallationPackage product, ref ObjectAction action, object actionObject)
+        {
+            File.WriteAllText(Path.Combine(product.InstalledProduct.TargetPath, "action.log"), "installed " + ((Tortabex.Deployment.Package.Files.File)actionObject).Name);
         }
     }
 }

@@ -6,6 +6,7 @@ using Tortabex.Deployment.Package.Components;
 using Tortabex.Deployment.Package.Directories;
 using Tortabex.Deployment.Package.Installers.Medias.Providers.Embeded;
 using Tortabex.Deployment.Package.Medias;
+using Tortabex.Deployment.Package.Objects;
 using Tortabex.Deployment.Package.Products;
 using File = Tortabex.Deployment.Package.Files.File;
 
@@ -79,12 +80,19 @@ namespace Tortabex.Tests
         public File AddFile(PackageDirectory directory, string name, string content)
         {
             var file = directory.Files[name];
-            file.Data.MediaId = Media.MediaId;
-            file.Data.ElementId = Guid.NewGuid().ToString();
-            var element = new EmbeddedMedia(Product.Medias.EmbeddedContentKey.Child(Media.MediaId.ToString()))[file.Data.ElementId, true];
-            var bytes = Encoding.UTF8.GetBytes(content);
-            element.OpenBlob(true).Write(bytes, 0, bytes.Length);
+            AddElement(file.Data, Encoding.UTF8.GetBytes(content));
             return file;
+        }
+
+        /// <summary>
+        /// Stores the bytes as a new element of the embedded media, which the reference then names.
+        /// </summary>
+        public void AddElement(ArchiveReference reference, byte[] bytes)
+        {
+            reference.MediaId = Media.MediaId;
+            reference.ElementId = Guid.NewGuid().ToString();
+            var element = new EmbeddedMedia(Product.Medias.EmbeddedContentKey.Child(Media.MediaId.ToString()))[reference.ElementId, true];
+            element.OpenBlob(true).Write(bytes, 0, bytes.Length);
         }
 
         public string Save()
