@@ -80,7 +80,7 @@ namespace Tortabex.Deployment.OSAL.Windows
         /// </summary>
         public virtual object BuildUIProvider()
         {
-            return null;
+            return new global::UI.WinForms.WinFormsSetupUI();
         }
 
         #endregion

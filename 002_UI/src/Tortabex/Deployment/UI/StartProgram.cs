@@ -57,10 +57,10 @@ namespace Tortabex.Deployment.UI
 
                 if (unist)
                 {
-                    WrapUninstallerLauncher(args, baseDirectory, unistGuid, uninstallAdmin, uninstallRuntimeVersion);
+                    WrapUninstallerLauncher(args, baseDirectory, unistGuid, uninstallAdmin, uninstallRuntimeVersion, silent);
                 }
                 else
-                    Launch_Installer(args, pkgarg, baseDirectory);
+                    Launch_Installer(args, pkgarg, baseDirectory, silent);
             }
             catch (Exception er)
             {
@@ -72,15 +72,18 @@ namespace Tortabex.Deployment.UI
 
         #region SetupMain Method
 
-        private static void WrapUninstallerLauncher(string[] args, string baseDirectory, string unistGuid, bool uninstallAdmin, string uninstallRuntimeVersion)
+        private static void WrapUninstallerLauncher(string[] args, string baseDirectory, string unistGuid, bool uninstallAdmin, string uninstallRuntimeVersion, bool silent)
         {
             // new Version throws when unist_runtime is missing or malformed, and SetupMain then
             // shows the error.
             RuntimeClient.LoadRuntime(uninstallAdmin, new Version(uninstallRuntimeVersion));
-            Launch_UnInstaller(args, unistGuid, baseDirectory);
+            Launch_UnInstaller(args, unistGuid, baseDirectory, silent);
         }
 
-        private static void Launch_UnInstaller(string[] args, string unistGuid, string baseDirectory)
+        /// <summary>
+        /// Silent runs show no window: no loading screen, and NullUIProvider instead of the wizard.
+        /// </summary>
+        private static void Launch_UnInstaller(string[] args, string unistGuid, string baseDirectory, bool silent)
         {
             // An empty id is refused here. A malformed one makes new Guid throw a FormatException.
             if (string.IsNullOrEmpty(unistGuid))
@@ -89,12 +92,12 @@ namespace Tortabex.Deployment.UI
             var productGuid = new Guid(unistGuid);
 
             // Load Start Form
-            var frmLoading = StartLoadingForm();
+            var frmLoading = silent ? null : StartLoadingForm();
 
             try
             {
-                var winforms = new WinFormsSetupUI();
-                var setup = new SetupManager(productGuid, winforms, false);
+                IWizardUIProvider ui = silent ? (IWizardUIProvider)new NullUIProvider() : new WinFormsSetupUI();
+                var setup = new SetupManager(productGuid, ui, false);
                 try
                 {
                     // The loading screen is closed before UIRun so it does not stay up while the
@@ -122,7 +125,7 @@ namespace Tortabex.Deployment.UI
             }
         }
 
-        private static void Launch_Installer(string[] args, string packageName, string baseDirectory)
+        private static void Launch_Installer(string[] args, string packageName, string baseDirectory, bool silent)
         {
             // A missing package is reported before any loading screen is shown.
             if (!File.Exists(packageName))
@@ -132,12 +135,12 @@ namespace Tortabex.Deployment.UI
             }
 
             // Load Start Form
-            var frmLoading = StartLoadingForm();
+            var frmLoading = silent ? null : StartLoadingForm();
 
             try
             {
-                var winforms = new WinFormsSetupUI();
-                var setup = new SetupManager(packageName, baseDirectory, winforms, true);
+                IWizardUIProvider ui = silent ? (IWizardUIProvider)new NullUIProvider() : new WinFormsSetupUI();
+                var setup = new SetupManager(packageName, baseDirectory, ui, true);
                 try
                 {
                     try
@@ -147,11 +150,11 @@ namespace Tortabex.Deployment.UI
 
                         // The language choice is offered only for a new install or an upgrade,
                         // where the installed version is lower than the source. If the choice is
-                        // cancelled, the wizard does not run.
-                        if (setup.MainProduct.InstalledProduct == null ||
-                            setup.MainProduct.InstalledProduct.ProductVersion < setup.MainProduct.SourceProduct.ProductVersion)
+                        // cancelled, the wizard does not run. A silent run keeps the invariant culture.
+                        if (!silent && (setup.MainProduct.InstalledProduct == null ||
+                            setup.MainProduct.InstalledProduct.ProductVersion < setup.MainProduct.SourceProduct.ProductVersion))
                         {
-                            if (SelectLangForm.SelectLang(winforms))
+                            if (SelectLangForm.SelectLang((WinFormsSetupUI)ui))
                                 setup.UIRun();
                         }
                         else
@@ -232,6 +235,7 @@ namespace Tortabex.Deployment.UI
             });
             thread.Name = "Loading Thread";
             thread.IsBackground = true;
+            thread.SetApartmentState(System.Threading.ApartmentState.STA);
             thread.Start();
 
             // shown becomes true just before ShowDialog. The extra 100 ms lets the window handle
