@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Microsoft.Win32;
 using Tortabex.Deployment.Assistant;
@@ -174,19 +175,55 @@ namespace Tortabex.Tests
             Assert.False(File.Exists(Path.Combine(package.TargetPath, "skipped.txt")));
         }
 
+        static string Xdotool(string arguments)
+        {
+            var start = new ProcessStartInfo("xdotool", "search --name \"^Test product$\" " + arguments) { UseShellExecute = false, RedirectStandardOutput = true };
+            using (var xdotool = Process.Start(start))
+            {
+                var output = xdotool.StandardOutput.ReadToEnd();
+                xdotool.WaitForExit();
+                return output;
+            }
+        }
+
+        /// <summary>
+        /// Clicks at a point of the wizard window of another process, given in the 616x365 layout
+        /// of WizardForm, which Mono scales to its font.
+        /// </summary>
+        static void Click(int x, int y)
+        {
+            var geometry = Xdotool("getwindowgeometry --shell %1").Split('\n').Where(l => l.Contains("=")).ToDictionary(l => l.Split('=')[0], l => l.Split('=')[1]);
+            if (geometry.ContainsKey("WIDTH"))
+                Xdotool("mousemove --window %1 " + x * int.Parse(geometry["WIDTH"]) / 616 + " " + y * int.Parse(geometry["HEIGHT"]) / 365 + " click 1");
+        }
+
         [Fact]
         public void TheInstalledLauncherLoadsTheRuntimeAndRemovesTheProduct()
         {
             var package = NewPackage(new Version(1, 0));
             Assert.True(Install(package.Save()));
-            var launcher = OSALProvider.PlatformProvider.RegistrationProvider.GetRegisteredInfos(package.ProductGuid).CmdLine_Delete;
+            var registration = OSALProvider.PlatformProvider.RegistrationProvider;
+            var launcher = registration.GetRegisteredInfos(package.ProductGuid).CmdLine_Delete;
 
             var start = new ProcessStartInfo("mono", "\"" + launcher + "\"") { UseShellExecute = false, WorkingDirectory = Path.GetDirectoryName(launcher) };
             using (var process = Process.Start(start))
-                Assert.True(process.WaitForExit(120000));
+            {
+                // The uninstall wizard: Next (welcome), Remove (mode), Next (ready), then Finish once
+                // the product is gone. A click that lands on another page does nothing.
+                for (var i = 0; i < 240 && !process.WaitForExit(500); i++)
+                {
+                    Click(479, 343);
+                    if (registration.IsProductRegistered(package.ProductGuid))
+                    {
+                        Click(309, 225);
+                        Click(479, 343);
+                    }
+                }
+                Assert.True(process.HasExited);
+            }
 
             Assert.False(File.Exists(Path.Combine(package.TargetPath, "readme.txt")));
-            Assert.False(OSALProvider.PlatformProvider.RegistrationProvider.IsProductRegistered(package.ProductGuid));
+            Assert.False(registration.IsProductRegistered(package.ProductGuid));
         }
     }
 
