@@ -44,41 +44,41 @@ namespace Tortabex.Deployment.OSAL.Windows
 
         public ISpecialIOProvider SpecialIOProvider { get; private set; }
 
-        public virtual string PlatformName
+        public string PlatformName
         {
             get { return "Windows"; }
         }
 
         public IIODirectoriesProvider DirectoriesProvider { get; private set; }
 
-        public virtual string ProviderName
+        public string ProviderName
         {
             get { return "Tortabex.Deployment.OSAL.Windows"; }
         }
 
-        public virtual string ProviderDescription
+        public string ProviderDescription
         {
             get { return "Windows platform module"; }
         }
 
-        public virtual string ProviderAuthor
+        public string ProviderAuthor
         {
             get { return "Tortabex"; }
         }
 
-        public virtual Version ProviderVersion
+        public Version ProviderVersion
         {
             get { return GetType().Assembly.GetName().Version; }
         }
 
         public IUserRightsProvider UserRightsProvider { get; private set; }
 
-        public IRuntimeComponentsManager RuntimeManager { get; protected set; }
+        public IRuntimeComponentsManager RuntimeManager { get; private set; }
 
         /// <summary>
         /// The wizard shown by the uninstall launcher.
         /// </summary>
-        public virtual object BuildUIProvider()
+        public object BuildUIProvider()
         {
             return new global::UI.WinForms.WinFormsSetupUI();
         }

@@ -11,11 +11,6 @@ namespace Tortabex.Deployment.OSAL.MonoLinux
         {
         }
 
-        public override string PlatformName
-        {
-            get { return "MonoLinux"; }
-        }
-
         /// <summary>
         /// The Windows registration provider without the shell32 refresh and the batch file.
         /// </summary>
