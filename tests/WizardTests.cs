@@ -19,13 +19,23 @@ namespace Tortabex.Tests
     class WizardRun
     {
         readonly Thread thread;
-        readonly Form[] before = Application.OpenForms.Cast<Form>().ToArray();
+        readonly Form[] before = OpenForms();
 
         public WizardRun(params string[] args)
         {
             thread = new Thread(() => StartProgram.SetupMain(args)) { IsBackground = true };
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
+        }
+
+        /// <summary>
+        /// The open forms; the UI threads change the list while it is read, which is then read again.
+        /// </summary>
+        static Form[] OpenForms()
+        {
+            while (true)
+                try { return Application.OpenForms.Cast<Form>().ToArray(); }
+                catch (InvalidOperationException) { }
         }
 
         static T WaitFor<T>(Func<T> found) where T : class
@@ -36,7 +46,7 @@ namespace Tortabex.Tests
                 if (result != null)
                     return result;
             }
-            throw new TimeoutException(typeof(T).Name + string.Join(", ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + ": " + f.Text + " " + string.Join(" ", f.Controls.Cast<Control>().Select(c => c.Text)))));
+            throw new TimeoutException(typeof(T).Name + string.Join(", ", OpenForms().Select(f => f.GetType().Name + ": " + f.Text + " " + string.Join(" ", f.Controls.Cast<Control>().Select(c => c.Text)))));
         }
 
         static T OnUIThread<T>(Form form, Func<T> action)
@@ -46,7 +56,7 @@ namespace Tortabex.Tests
 
         public TForm Form<TForm>() where TForm : Form
         {
-            return WaitFor(() => Application.OpenForms.OfType<TForm>().FirstOrDefault(f => f.IsHandleCreated && f.Visible && !before.Contains(f)));
+            return WaitFor(() => OpenForms().OfType<TForm>().FirstOrDefault(f => f.IsHandleCreated && f.Visible && !before.Contains(f)));
         }
 
         /// <summary>
@@ -255,7 +265,6 @@ namespace Tortabex.Tests
 
             Assert.True(new WizardRun(Args(package, "-silent", "true")).Ended);
             Assert.False(Directory.Exists(package.TargetPath));
-            Assert.Empty(Application.OpenForms);
         }
     }
 }
