@@ -235,11 +235,17 @@ namespace Tortabex.Tests
             Guid one, two;
             var package = NewPackage(out one, out two);
             foreach (var culture in new[] { "en", "fr" })
+            {
                 package.Product.Resources[new DeploymentCultureInfo(culture)].SetValue("Welcome_Install", "Welcome " + culture);
+                package.Product.Resources[new DeploymentCultureInfo(culture)].SetValue("Wizard_Next", "Next " + culture);
+            }
             package.Save();
 
             var run = new WizardRun(Args(package));
             var dialog = run.Form<SelectLangForm>();
+            // The machine's language (tests/test.runsettings) is neither of the package's: the
+            // first culture is selected, and the buttons read in it.
+            run.Do(dialog, "nextButton", c => Assert.Equal("Next en", c.Text));
             run.Do(dialog, "langSelector", c => ((ComboBox)c).SelectedIndex = ((ComboBox)c).Items.IndexOf(new System.Globalization.CultureInfo("fr").NativeName));
             run.Click(dialog, "nextButton");
             run.Do(run.Page<Page_Welcome>(), "lbTitle", c => Assert.Equal("Welcome fr", c.Text));

@@ -85,14 +85,13 @@ namespace UI.WinForms.Dialogs
 				langSelector.SelectedIndex = 0;
 			else
 			{
-				// The index setting in the loops already raised the change handler; this reassigns
-				// and then relocalises the buttons in the chosen language.
+				// The index setting in the loops already raised the change handler; this reassigns it.
 				UIProvider.Manager.CurrentCulture = Cultures[langSelector.SelectedIndex];
-
-				// Localiser en fonction de la culture choisie.
-				nextButton.Text = UIProvider.Manager.GetString("Wizard_Next");
-				cancelBtn.Text = UIProvider.Manager.GetString("Wizard_Cancel");
 			}
+
+			// Localiser en fonction de la culture choisie, quelle que soit la branche qui l'a choisie.
+			nextButton.Text = UIProvider.Manager.GetString("Wizard_Next");
+			cancelBtn.Text = UIProvider.Manager.GetString("Wizard_Cancel");
 		}
 		#endregion
 
