@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using Tortabex.Deployment.Package;
 using Xunit;
 
 namespace Tortabex.Tests
@@ -11,7 +13,7 @@ namespace Tortabex.Tests
     /// </summary>
     public class ExampleTests
     {
-        static readonly string Root = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(ExampleTests).Assembly.Location), "..", ".."));
+        internal static readonly string Root = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(ExampleTests).Assembly.Location), "..", ".."));
 
         static void Mono(string program, params string[] args)
         {
@@ -34,6 +36,13 @@ namespace Tortabex.Tests
             var target = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "sample");
 
             Mono("examples/MakePackage/bin/MakePackage.exe", folder, package);
+            // The sizes the features page shows and the steps the progress bar counts: one a file.
+            using (var document = new DeploymentPackage(package, true))
+            {
+                var product = document.Products[document.MainProductGuid];
+                Assert.Equal(10, product.Features.Root.Child("full").RequiredDiskSpace);
+                Assert.Equal(2, product.Components.Items.Sum(c => c.ComponentContentStepCount));
+            }
             Mono("build/Setup.exe", "-package=" + package, "-silent", "true");
 
             Assert.Equal("hello", File.ReadAllText(Path.Combine(target, "hello.txt")));

@@ -225,6 +225,27 @@ namespace Tortabex.Tests
             Assert.False(File.Exists(Path.Combine(package.TargetPath, "readme.txt")));
             Assert.False(registration.IsProductRegistered(package.ProductGuid));
         }
+
+        [Fact]
+        public void TheInstalledLauncherRunsItsCommandLineFileInsteadOfRemovingTheProduct()
+        {
+            var package = NewPackage(new Version(1, 0));
+            Assert.True(Install(package.Save()));
+            var registration = OSALProvider.PlatformProvider.RegistrationProvider;
+            var trace = Path.Combine(Sandbox.NewFolder(), "trace.txt");
+            registration.RegisterProductAction(registration.OpenRegisteredProduct(package.ProductGuid), ProductUserAction.Uninstall, "echo ran > " + trace);
+            registration.UnLoadRegisteredProduct(package.ProductGuid);
+
+            // The Windows command interpreter is the stand-in of stubs/cmd, found on PATH.
+            var start = new ProcessStartInfo("mono", "\"" + registration.GetRegisteredInfos(package.ProductGuid).CmdLine_Delete + "\"") { UseShellExecute = false };
+            start.EnvironmentVariables["PATH"] = Path.Combine(ExampleTests.Root, "stubs", "cmd") + Path.PathSeparator + start.EnvironmentVariables["PATH"];
+            using (var process = Process.Start(start))
+                Assert.True(process.WaitForExit(60000));
+
+            Assert.Equal("ran", File.ReadAllText(trace).Trim());
+            Assert.True(registration.IsProductRegistered(package.ProductGuid));
+            Assert.True(File.Exists(Path.Combine(package.TargetPath, "readme.txt")));
+        }
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Tortabex.Deployment.Package;
 using Tortabex.Deployment.Package.Components;
@@ -62,6 +63,10 @@ namespace MakePackage
                 AddFile(application.Directories.Root, file, media.MediaId, content);
             foreach (var folder in source.GetDirectories())
                 AddFolder(extras.Directories.Root, folder, media.MediaId, content);
+            // The features page shows a feature's size: the sum of its components'.
+            foreach (var feature in new[] { full, custom }.Concat(custom.Children))
+                foreach (var componentGuid in feature.IncludedComponents)
+                    feature.RequiredDiskSpace += product.Components[componentGuid].ComponentRequiredDiskSpace;
 
             var here = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             foreach (var culture in new[] { "en", "fr" })
@@ -119,6 +124,8 @@ namespace MakePackage
             using (var input = file.OpenRead())
                 input.CopyTo(content[packageFile.Data.ElementId, true].OpenBlob(true));
             component.ComponentRequiredDiskSpace += file.Length;
+            // One progress step per file, as the engine counts them.
+            component.ComponentContentStepCount++;
         }
     }
 }
