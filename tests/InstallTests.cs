@@ -151,16 +151,25 @@ namespace Tortabex.Tests
             Assert.Null(UninstallEntry(package.ProductGuid));
         }
 
+        /// <summary>
+        /// An assembly pack of the package whose main assembly is the given one.
+        /// </summary>
+        static void AddPack(TestPackage package, string id, System.Reflection.Assembly assembly)
+        {
+            var name = Path.GetFileName(assembly.Location);
+            var pack = package.Product.ExternalAssemblies[id];
+            pack.MainAssemblyName = name;
+            var item = pack[name];
+            item.LocalRelativePath = name;
+            item.ClrLoad = true;
+            package.AddElement(item.Data, File.ReadAllBytes(assembly.Location));
+        }
+
         [Fact]
         public void TheConditionsAndCustomActionsOfAnAssemblyPackInThePackageRun()
         {
             var package = NewPackage(new Version(1, 0));
-            var pack = package.Product.ExternalAssemblies["actions"];
-            pack.MainAssemblyName = "Tortabex.Tests.dll";
-            var item = pack["Tortabex.Tests.dll"];
-            item.LocalRelativePath = "Tortabex.Tests.dll";
-            item.ClrLoad = true;
-            package.AddElement(item.Data, File.ReadAllBytes(typeof(InstallTests).Assembly.Location));
+            AddPack(package, "actions", typeof(InstallTests).Assembly);
             package.Product.Conditions["condition"].NewReference().AssemblyPackId = "actions";
             package.Product.CustomActions["action"].NewReference().AssemblyPackId = "actions";
             package.Component.Directories.Root.Files["readme.txt"].Events.CustomActionId_AfterInstall = "action";
@@ -168,11 +177,35 @@ namespace Tortabex.Tests
             skipped.ComponentName = "skipped";
             skipped.InstallationConditionId = "condition";
             package.AddFile(skipped.Directories.Root, "skipped.txt", "not installed");
+            // a custom action under the condition's id, whose pack has no actions: nothing runs for other.txt
+            AddPack(package, "none", typeof(Tortabex.Workflows.WorkflowStepFinal<>).Assembly);
+            package.Product.CustomActions["condition"].NewReference().AssemblyPackId = "none";
+            package.Component.InstallationConditionId = "condition";
+            package.AddFile(package.Component.Directories.Root, "other.txt", "other").Events.CustomActionId_AfterInstall = "condition";
 
             Assert.True(Install(package.Save()));
 
             Assert.Equal("installed readme.txt", File.ReadAllText(Path.Combine(package.TargetPath, "action.log")));
             Assert.False(File.Exists(Path.Combine(package.TargetPath, "skipped.txt")));
+        }
+
+        [Fact]
+        public void ARepairWhoseComponentIsRefusedAnInstallAgainReportsTheFailure()
+        {
+            var package = NewPackage(new Version(1, 0));
+            AddPack(package, "actions", typeof(InstallTests).Assembly);
+            package.Product.Conditions["condition"].NewReference().AssemblyPackId = "actions";
+            package.Component.InstallationConditionId = "condition";
+            Assert.True(Install(package.Save()));
+            File.WriteAllText(Path.Combine(package.TargetPath, "refused"), "");
+
+            var setup = new SetupManager(package.ProductGuid, new NullUIProvider());
+            bool? success = null;
+            try { setup.ReInstallExecute(false, (s, e) => success = e.Success); }
+            finally { setup.UnInitialize(); }
+
+            Assert.False(success);
+            Assert.False(File.Exists(Path.Combine(package.TargetPath, "readme.txt")));
         }
 
         static string Xdotool(string arguments)
@@ -250,14 +283,16 @@ namespace Tortabex.Tests
 
     /// <summary>
     /// A package author's actions, shipped in the package as an assembly pack: the condition
-    /// refuses the component named "skipped", the action logs the file it follows.
+    /// refuses the component named "skipped", and every install once a file "refused" lies in the
+    /// target folder; the action logs the file it follows.
     /// </summary>
     [DeploymentClass]
     public class PackageAuthorActions : IExternalConditionsProvider, IExternalCustomActionsProvider
     {
         public void ResolveCondition(string customValue, ProductInstallationPackage product, ObjectAction action, object conditionObject, ref bool result)
         {
-            result = ((Component)conditionObject).ComponentName != "skipped";
+            result = ((Component)conditionObject).ComponentName != "skipped"
+                && !(action == ObjectAction.Install && File.Exists(Path.Combine(product.DefaultProduct.TargetPath, "refused")));
         }
 
         public void ExecuteCustomAction(string customValue, ProductInstallationPackage product, ref ObjectAction action, object actionObject)

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Tortabex.Data.Common.Exceptions;
 using Tortabex.Deployment.Assistant;
 using Tortabex.Deployment.Common;
@@ -32,6 +33,7 @@ namespace Tortabex.Tests
             var package = new TestPackage(Sandbox.NewFolder(), Guid.NewGuid(), new Version(1, 2, 3));
             var custom = package.Product.Features.Root.Child("Custom");
             custom.Title = "Custom setup";
+            custom.RequiredDiskSpace = 3L << 30;
             var extra = package.AddComponent(custom.Child("extras"));
             custom.IncludedComponents.Add(package.Component.ComponentGuid);
             package.AddFile(package.Component.Directories.Root, "readme.txt", "content");
@@ -49,8 +51,19 @@ namespace Tortabex.Tests
                 Assert.True(source.Components[package.Component.ComponentGuid].InstanceSelected);
                 Assert.False(source.Components[extra.ComponentGuid].InstanceSelected);
                 Assert.Equal("Custom setup", setup.MainProduct.FeaturesManager.FindRootFeature(ProductSourceMode.Source, "Custom").Title);
+                Assert.Equal(3L << 30, setup.MainProduct.FeaturesManager.FindRootFeature(ProductSourceMode.Source, "Custom").RequiredDiskSpace);
             }
             finally { setup.UnInitialize(); }
+        }
+
+        [Fact]
+        public void TheRegexCacheKeepsPatternsApartByCaseAndOptions()
+        {
+            var regexes = new RegexManager();
+            Assert.True(regexes.Get(@"^\d$").IsMatch("1"));
+            Assert.True(regexes.Get(@"^\D$").IsMatch("a"));
+            Assert.True(regexes.Get("^a$").IsMatch("A"));
+            Assert.False(regexes.Get("^a$", RegexOptions.None).IsMatch("A"));
         }
 
         [Fact]

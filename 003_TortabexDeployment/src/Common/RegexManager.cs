@@ -27,7 +27,7 @@ namespace Tortabex.Deployment.Common
         public RegexManager(IEqualityComparer<string> comparer = null)
         {
             if (comparer == null)
-                comparer = StringComparer.OrdinalIgnoreCase;
+                comparer = StringComparer.Ordinal;
             RegexCache = new Dictionary<string, Regex>(comparer);
         }
 
@@ -36,14 +36,15 @@ namespace Tortabex.Deployment.Common
             if (string.IsNullOrEmpty(format))
                 throw new ArgumentNullException("format");
             Regex res = null;
+            // The options are part of the key, so the same pattern asked with other options gets
+            // its own Regex.
+            string key = (int)options + ":" + format;
             lock (RegexCache)
             {
-                if (!RegexCache.TryGetValue(format, out res))
+                if (!RegexCache.TryGetValue(key, out res))
                 {
-                    // Every cached Regex is built with IgnoreCase only, whatever options were
-                    // passed.
-                    res = new Regex(format, RegexOptions.IgnoreCase);
-                    RegexCache[format] = res;
+                    res = new Regex(format, options);
+                    RegexCache[key] = res;
                 }
                 // When more than 200 patterns are cached the whole cache is emptied, capping
                 // memory; the regex just built is still returned.

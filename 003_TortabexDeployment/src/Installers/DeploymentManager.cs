@@ -303,12 +303,15 @@ namespace Tortabex.Deployment.Installers
                 c.InstanceSelected = unInstallComponentsWanted.Contains(c);
             }
 
+            // A component that fails leaves false to return; the product is still saved with the
+            // state each component reached.
+            bool result = true;
             Component[] sequence;
             Guid[] dependenciesUnInstallations;
             Sequencer.GenerateComponentSequencing(package, ObjectAction.Delete, out sequence, out dependenciesUnInstallations, false);
             foreach (var c in sequence)
             {
-                ComponentInstaller.UnInstallComponent(package, c);
+                result &= ComponentInstaller.UnInstallComponent(package, c);
             }
 
             // Install
@@ -320,7 +323,7 @@ namespace Tortabex.Deployment.Installers
             Sequencer.GenerateComponentSequencing(package, ObjectAction.Install, out sequence, out dependenciesUnInstallations, false);
             for (int i = 0; i < sequence.Length; i++)
             {
-                ComponentInstaller.InstallComponent(package, sequence[i]);
+                result &= ComponentInstaller.InstallComponent(package, sequence[i]);
             }
 
 
@@ -329,7 +332,7 @@ namespace Tortabex.Deployment.Installers
             package.InstalledProduct.Save();
 
 
-            return true;
+            return result;
         }
 
         /// <summary>
@@ -420,16 +423,19 @@ namespace Tortabex.Deployment.Installers
                 DeploymentProgressSnapshootItem.actionDescription);
 
 
+            // A component that fails leaves false to return; the product is still saved with the
+            // state each component reached.
+            bool result = true;
             // Uninstall
             for (int i = 0; i < sequence.Length; i++)
             {
-                ComponentInstaller.UnInstallComponent(package, sequence[i]);
+                result &= ComponentInstaller.UnInstallComponent(package, sequence[i]);
             }
 
             // Reinstall
             for (int i = sequence.Length - 1; i >= 0; i--)
             {
-                ComponentInstaller.InstallComponent(package, sequence[i]);
+                result &= ComponentInstaller.InstallComponent(package, sequence[i]);
             }
 
 
@@ -438,7 +444,7 @@ namespace Tortabex.Deployment.Installers
             package.InstalledProduct.Save();
 
 
-            return true;
+            return result;
         }
 
         /// <summary>

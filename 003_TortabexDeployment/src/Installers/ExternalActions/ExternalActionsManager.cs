@@ -86,11 +86,12 @@ namespace Tortabex.Deployment.Installers.ExternalActions
             }
 
             // An empty result is not cached, so an id whose packs give no providers is loaded
-            // again on every request.
-            if (conds.Count > 0)
+            // again on every request. Only the kind asked for is cached: a condition and a custom
+            // action may share an id and reference other packs.
+            if (isCondition && conds.Count > 0)
                 RunningConditions[id] = conds.ToArray();
 
-            if (actions.Count > 0)
+            if (!isCondition && actions.Count > 0)
                 RunningCustomActions[id] = actions.ToArray();
 
             // The caller casts the result, so isCondition must match the array it expects.

@@ -58,13 +58,9 @@ namespace Tortabex.Deployment.Package.Features
             set { Set("SelectedByDefault", value); }
         }
 
-        /// <summary>
-        /// Read back as an int, so a value above Int32.MaxValue written through the long setter
-        /// cannot be returned intact.
-        /// </summary>
         public long RequiredDiskSpace
         {
-            get { return Get<int>("RequiredDiskSpace", 0); }
+            get { return Get<long>("RequiredDiskSpace", 0); }
             set { Set("RequiredDiskSpace", value); }
         }
 
