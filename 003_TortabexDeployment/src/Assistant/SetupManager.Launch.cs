@@ -41,7 +41,18 @@ namespace Tortabex.Deployment.Assistant
       MainProductGuid = DeploymentManager.LoadPackageFromFile(packagePath, true);
       //Delayed initialization ?
       if (!delayInitialize)
-        Initialize();
+      {
+        // The caller gets no instance when this throws, so the attached packages are released here.
+        try
+        {
+          Initialize();
+        }
+        catch
+        {
+          UnInitialize();
+          throw;
+        }
+      }
     }
 
     /// <summary>

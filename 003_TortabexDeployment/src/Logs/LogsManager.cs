@@ -101,8 +101,8 @@ namespace Tortabex.Deployment.Logs
                 Current = Logs[i];
 
                 // Once one log is too old or beyond the count, every older one is deleted too;
-                // index i > MaxLogsCount keeps 41 logs with the default 40.
-                if (OutOfDate == false && (i > MaxLogsCount || DateTime.Now.Subtract(Current.CreationTime) >= LogsAgeLimit))
+                // index i >= MaxLogsCount keeps 40 logs with the default 40.
+                if (OutOfDate == false && (i >= MaxLogsCount || DateTime.Now.Subtract(Current.CreationTime) >= LogsAgeLimit))
                 {
                     OutOfDate = true;
                 }

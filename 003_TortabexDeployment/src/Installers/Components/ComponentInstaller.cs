@@ -191,7 +191,7 @@ namespace Tortabex.Deployment.Installers.Components
                 dirActions[child] = ca == ObjectAction.Update ? defaultAction : ca;
 
                 // allocation de travail ...
-                if (!DirectoriesInstaller.Directory_BeforeAction(product, component_target, child, ca))
+                if (!DirectoriesInstaller.Directory_BeforeAction(product, component_target, child, dirActions[child]))
                     return false;
                 // Progress rises by one per directory in each of the three passes, so a component
                 // with 4 directories advances by 12 when it completes.

@@ -180,8 +180,7 @@ namespace Tortabex.Deployment.Installers.Content
 
             foreach (var file in directory.Files.Items)
             {
-                // On cancel the loop stops but the method still returns true, so later steps run
-                // for the files already handled.
+                // On cancel the loop stops and the method returns false below.
                 if (this.Sequencer.Package.Manager.CancelProvider.CancelPending)
                 {
                     break;
@@ -295,7 +294,8 @@ namespace Tortabex.Deployment.Installers.Content
                 this.Package.Manager.ProgressState.IncProgress(1);
             }
 
-            return true;
+            // The result is false if a cancel arrived during the loop, even after the last file.
+            return !Sequencer.Package.Manager.CancelProvider.CancelPending;
         }
 
 

@@ -201,7 +201,8 @@ namespace Tortabex.Deployment.Installers.Packages
 
         /// <summary>
         /// Registers the source product only when nothing is loaded and the platform has no record
-        /// for this Guid, then reloads the registered copy unless loadAfter is false.
+        /// for this Guid, then reloads the registered copy and its variables unless loadAfter is
+        /// false.
         /// </summary>
         internal void GenerateInstalledPackage(String targetPath, Boolean loadAfter = true)
         {
@@ -215,12 +216,13 @@ namespace Tortabex.Deployment.Installers.Packages
                     Trace.WriteLine(String.Format("RegisterProduct, Guid:{0}, Name:{1}, Target:{2}", ProductGuid, SourceProduct.ProductName, targetPath));
                     RegisteredProductInformations localInfo;
                     OSALProvider.PlatformProvider.RegistrationProvider.RegisterProduct(SourceProduct, targetPath, out localInfo);
-
-                    RefreshVariablesSepcialPaths();
                 }
                 // Charger l'installation depuis le registre
                 if (loadAfter)
+                {
                     InstalledProduct = (Product)OSALProvider.PlatformProvider.RegistrationProvider.OpenRegisteredProduct(ProductGuid, false);
+                    RefreshVariablesSepcialPaths();
+                }
             }
         }
 

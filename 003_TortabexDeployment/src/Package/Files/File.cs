@@ -80,9 +80,12 @@ namespace Tortabex.Deployment.Package.Files
         {
             if (!HasBackup)
             {
-                // A backup created here does not get the OnAfterDelete handler from the
-                // constructor, so deleting it leaves Backup set.
+                // As in the constructor, deleting the backup clears the reference.
                 Backup = new BackupDataObject(Key.Child("backup"));
+                Backup.OnAfterDelete += (a, b) =>
+                {
+                    Backup = null;
+                };
             }
             return Backup;
         }

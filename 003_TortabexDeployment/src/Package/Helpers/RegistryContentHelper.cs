@@ -46,7 +46,10 @@ namespace Tortabex.Deployment.Package.Helpers
                     // Binary values take the whole stream from its start length, so the stream
                     // must hold only this value and be positioned at 0.
                     byte[] data = new byte[source.Length];
-                    source.Read(data, 0, data.Length);
+                    // Read may return fewer bytes than asked, so it is called until the array is full.
+                    int read = 0, count;
+                    while (read < data.Length && (count = source.Read(data, read, data.Length - read)) > 0)
+                        read += count;
                     return data;
                 case RegistryValueKind.DWord:
                     return (int)DataFormatsManager.SystemManager.GetFormatProvider(typeof(int)).FromStream(null, source);
