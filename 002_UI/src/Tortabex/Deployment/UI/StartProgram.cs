@@ -123,6 +123,13 @@ namespace Tortabex.Deployment.UI
                 // package and id.
                 AdminRestart(args);
             }
+            catch (Exception)
+            {
+                // Any other failure, such as a product that cannot be loaded, is shown by SetupMain:
+                // the loading screen is closed first so it does not stay over the message.
+                CloseLoadingForm(frmLoading);
+                throw;
+            }
         }
 
         private static void Launch_Installer(string[] args, string packageName, string baseDirectory, bool silent)
@@ -166,6 +173,7 @@ namespace Tortabex.Deployment.UI
                     {
                         // This is raised when the installed product is newer. The finally block
                         // still uninitializes.
+                        CloseLoadingForm(frmLoading);
                         MessageBox.Show(setup.GetString("SuperiorVersionAlreadyInstalled", setup.MainProductName), setup.GetString("Common_Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }
                 }
@@ -179,6 +187,13 @@ namespace Tortabex.Deployment.UI
                 CloseLoadingForm(frmLoading);
 
                 AdminRestart(args);
+            }
+            catch (Exception)
+            {
+                // A corrupt package or any other failure is shown by SetupMain, once the loading
+                // screen is closed.
+                CloseLoadingForm(frmLoading);
+                throw;
             }
         }
 
@@ -238,13 +253,12 @@ namespace Tortabex.Deployment.UI
             thread.SetApartmentState(System.Threading.ApartmentState.STA);
             thread.Start();
 
-            // shown becomes true just before ShowDialog. The extra 100 ms lets the window handle
-            // be created, which Invoke needs.
-            while (!shown)
+            // shown becomes true just before ShowDialog; the wait goes on until ShowDialog has
+            // created the window handle, which Invoke needs.
+            while (!shown || !frmLoading.IsHandleCreated)
             {
                 System.Threading.Thread.Sleep(10);
             }
-            System.Threading.Thread.Sleep(100); // Wait For LoadingForm
             return frmLoading;
         }
         #endregion
