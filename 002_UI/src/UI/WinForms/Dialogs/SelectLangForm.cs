@@ -163,12 +163,15 @@ namespace UI.WinForms.Dialogs
 				// Choose your language form
 			else
 			{
-				SelectLangForm form = new SelectLangForm(uiProvider,cultures);
-				// Choose your language
-				if (form.ShowDialog()!= DialogResult.OK)
-					return false;
+				// A form shown modally is not disposed when it closes, so it is disposed here.
+				using (SelectLangForm form = new SelectLangForm(uiProvider,cultures))
+				{
+					// Choose your language
+					if (form.ShowDialog()!= DialogResult.OK)
+						return false;
 
-				return true;
+					return true;
+				}
 			}
 		}
 		#endregion
