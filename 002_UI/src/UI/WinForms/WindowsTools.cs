@@ -53,9 +53,11 @@ namespace UI.WinForms
 				psi.FileName = path;
 				psi.Arguments = arguments;
 				psi.WorkingDirectory = workingDirectory;
-				Process p = Process.Start(psi);
-				if (waitCompletion)
-					p.WaitForExit();
+				using (Process p = Process.Start(psi))
+				{
+					if (waitCompletion)
+						p.WaitForExit();
+				}
 			}
 			catch
 			{

@@ -78,8 +78,10 @@ namespace Tortabex.Deployment.OSAL.Windows.Win32
                 //Definir le cheminement
                 processStartInfo.WorkingDirectory = workingDirectory;
 
-                Process commandProcess = System.Diagnostics.Process.Start(processStartInfo);
-                if (waitCompletion) commandProcess.WaitForExit();
+                using (Process commandProcess = System.Diagnostics.Process.Start(processStartInfo))
+                {
+                    if (waitCompletion) commandProcess.WaitForExit();
+                }
 
 
                 return true;
