@@ -40,12 +40,13 @@ namespace Tortabex.Deployment.OSAL.Windows.Win32
             string cmdLine = String.Empty;
 
             // Every argument is wrapped in quotes and separated by one space; for example, a and b
-            // c become "a" "b c". A quote inside an argument is not escaped.
+            // c become "a" "b c". A quote inside an argument is not escaped. Trailing backslashes
+            // are doubled because the closing quote follows; for example, C:\dir\ becomes "C:\dir\\".
             if (args != null && args.Length > 0)
             {
                 for (int i = 0; i < args.Length; i++)
                 {
-                    cmdLine += "\"" + args[i] + "\"";
+                    cmdLine += "\"" + args[i] + new String('\\', args[i].Length - args[i].TrimEnd('\\').Length) + "\"";
 
                     if (i + 1 < args.Length) cmdLine += " ";
                 }
