@@ -118,8 +118,9 @@ namespace Tortabex.Deployment.OSAL.IO
             if (object.ReferenceEquals(other, null))
                 return 1;
 
-            // FileSystem items sort before Registry items. Within one type only TargetPath length
-            // counts, with a null path counting as 0, so "C:\a" and "D:\b" compare as 0.
+            // FileSystem items sort before Registry items. Within one type a shorter TargetPath
+            // sorts first, with a null path counting as 0; paths of the same length compare by
+            // their text, so "C:\a" sorts before "D:\b".
             if (PathType != DirectoryType.Registry)
             {
                 if (other.PathType == DirectoryType.Registry)
@@ -128,7 +129,7 @@ namespace Tortabex.Deployment.OSAL.IO
                 string a = TargetPath ?? String.Empty;
                 string b = other.TargetPath ?? String.Empty;
 
-                return a.Length.CompareTo(b.Length);
+                return a.Length != b.Length ? a.Length.CompareTo(b.Length) : String.CompareOrdinal(a, b);
             }
             else
             {
@@ -138,7 +139,7 @@ namespace Tortabex.Deployment.OSAL.IO
                 string a = TargetPath ?? String.Empty;
                 string b = other.TargetPath ?? String.Empty;
 
-                return a.Length.CompareTo(b.Length);
+                return a.Length != b.Length ? a.Length.CompareTo(b.Length) : String.CompareOrdinal(a, b);
             }
         }
 
@@ -151,7 +152,7 @@ namespace Tortabex.Deployment.OSAL.IO
         /// </summary>
         public bool Equals(SystemPathItem other)
         {
-            // Equal means same type and same path length; the path text itself is not compared.
+            // Equal means same type and same path text.
             return CompareTo(other) == 0;
         } 
 

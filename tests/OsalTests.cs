@@ -1,0 +1,23 @@
+using System;
+using Tortabex.Deployment.OSAL.IO;
+using Xunit;
+
+namespace Tortabex.Tests
+{
+    /// <summary>
+    /// The OS abstraction (004) and its common providers (005): path items, path templates, the
+    /// registration lock.
+    /// </summary>
+    public class OsalTests
+    {
+        [Fact]
+        public void PathItemsOfTheSameLengthAreDistinctAndSortByTheirText()
+        {
+            var a = new SystemPathItem(DirectoryType.FileSystem, "/opt/aa");
+            var b = new SystemPathItem(DirectoryType.FileSystem, "/opt/bb");
+            Assert.False(a.Equals(b));
+            Assert.True(a.CompareTo(b) < 0 && b.CompareTo(a) > 0);
+            Assert.True(a.Equals(new SystemPathItem(DirectoryType.FileSystem, "/opt/aa")));
+        }
+    }
+}
