@@ -1,4 +1,5 @@
 using System;
+using Tortabex.Deployment.OSAL;
 using Tortabex.Deployment.OSAL.IO;
 using Xunit;
 
@@ -18,6 +19,15 @@ namespace Tortabex.Tests
             Assert.False(a.Equals(b));
             Assert.True(a.CompareTo(b) < 0 && b.CompareTo(a) > 0);
             Assert.True(a.Equals(new SystemPathItem(DirectoryType.FileSystem, "/opt/aa")));
+        }
+
+        [Fact]
+        public void EveryNameOfASpecialFolderIsExpanded()
+        {
+            var documents = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+            var directories = OSALProvider.PlatformProvider.DirectoriesProvider;
+            Assert.Equal(documents + "/x", directories.FormatPath("{Personal}/x", null));
+            Assert.Equal(documents + "/x", directories.FormatPath("{MyDocuments}/x", null));
         }
     }
 }

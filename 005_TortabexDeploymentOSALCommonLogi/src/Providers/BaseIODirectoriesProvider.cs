@@ -232,11 +232,12 @@ namespace Tortabex.Deployment.OSAL.CommonLogic.Providers
         protected virtual void LoadSystemConstPathsCache()
         {
             SystemConstPathsToString.Clear();
-            // Enum names are used as placeholder names, e.g. "{Desktop}". Folders unavailable on
-            // this system map to an empty string, so their placeholders are replaced with nothing.
-            foreach (Environment.SpecialFolder value in Enum.GetValues(typeof(Environment.SpecialFolder)))
+            // Enum names are used as placeholder names, e.g. "{Desktop}"; every name of a shared
+            // value is one, as "{Personal}" and "{MyDocuments}". Folders unavailable on this system
+            // map to an empty string, so their placeholders are replaced with nothing.
+            foreach (string name in Enum.GetNames(typeof(Environment.SpecialFolder)))
             {
-                SystemConstPathsToString[value.ToString()] = Environment.GetFolderPath(value);
+                SystemConstPathsToString[name] = Environment.GetFolderPath((Environment.SpecialFolder)Enum.Parse(typeof(Environment.SpecialFolder), name));
             }
         }
 
