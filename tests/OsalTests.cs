@@ -1,5 +1,8 @@
 using System;
+using System.Reflection;
+using System.Threading;
 using Tortabex.Deployment.OSAL;
+using Tortabex.Deployment.OSAL.CommonLogic.RegistrationTools.Lock;
 using Tortabex.Deployment.OSAL.IO;
 using Xunit;
 
@@ -28,6 +31,31 @@ namespace Tortabex.Tests
             var directories = OSALProvider.PlatformProvider.DirectoriesProvider;
             Assert.Equal(documents + "/x", directories.FormatPath("{Personal}/x", null));
             Assert.Equal(documents + "/x", directories.FormatPath("{MyDocuments}/x", null));
+        }
+
+        static Exception OnAnotherThread(Action action)
+        {
+            Exception thrown = null;
+            var thread = new Thread(() => { try { action(); } catch (Exception e) { thrown = e; } }) { IsBackground = true };
+            thread.Start();
+            Assert.True(thread.Join(10000));
+            return thrown;
+        }
+
+        [Fact]
+        public void ALockHeldElsewhereFailsAfterTheTimeoutAndItsFinalizerDoesNotThrow()
+        {
+            var name = Guid.NewGuid().ToString("N");
+            var held = new GlobalLockObject(new GlobalLockManager(name));
+            try
+            {
+                Assert.IsType<InvalidRegistryLockOperationException>(OnAnotherThread(() => new GlobalLockObject(new GlobalLockManager(name), 100)));
+
+                // The finalizer runs on a thread that does not own the lock.
+                var finalize = typeof(GlobalLockObject).GetMethod("Finalize", BindingFlags.NonPublic | BindingFlags.Instance);
+                Assert.Null(OnAnotherThread(() => finalize.Invoke(held, null)));
+            }
+            finally { held.Manager.ReleaseLock(); }
         }
     }
 }

@@ -51,7 +51,10 @@ namespace Tortabex.Deployment.OSAL.CommonLogic.RegistrationTools.Lock
                     aquis = true; 
                 }
                 if (!aquis)
+                {
+                    _aquiredM.Dispose();
                     throw new InvalidRegistryLockOperationException("Runtime 1 : Impossible d'aquérir le lock système");
+                }
                 MutexInstance = _aquiredM;
             }
         }
@@ -66,6 +69,7 @@ namespace Tortabex.Deployment.OSAL.CommonLogic.RegistrationTools.Lock
                 // Throws ApplicationException when called from a thread other than the one that
                 // acquired the lock.
                 MutexInstance.ReleaseMutex();
+                MutexInstance.Dispose();
                 MutexInstance = null;
             }
         }

@@ -4,8 +4,9 @@ namespace Tortabex.Deployment.OSAL.CommonLogic.RegistrationTools.Lock
     using System.Threading;
 
     /// <summary>
-    /// Takes the lock in the constructor and releases it once on Dispose or finalization; the
-    /// exchange on disposed keeps a second Dispose from releasing it twice.
+    /// Takes the lock in the constructor, waiting at most timeout milliseconds, and releases it
+    /// once on Dispose; the exchange on disposed keeps a second Dispose from releasing it twice.
+    /// Finalization cannot release it, as it runs on another thread.
     /// </summary>
     public class GlobalLockObject:IDisposable
     {
@@ -17,12 +18,23 @@ namespace Tortabex.Deployment.OSAL.CommonLogic.RegistrationTools.Lock
             if (manager == null)
                 throw new ArgumentNullException("manager");
             this.Manager = manager;
-            this.Manager.AquireLock();
+            this.Manager.AquireLock(timeout);
         }
 
         ~GlobalLockObject()
         {
-            Dispose();
+            // A finalizer must not throw: the lock may never have been taken (the constructor
+            // threw), and a mutex can only be released by the thread that took it, never this one.
+            try
+            {
+                Dispose();
+            }
+            catch (InvalidRegistryLockOperationException)
+            {
+            }
+            catch (ApplicationException)
+            {
+            }
         }
     
 
