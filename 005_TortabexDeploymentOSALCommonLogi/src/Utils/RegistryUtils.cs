@@ -310,7 +310,7 @@ namespace Tortabex.Deployment.OSAL.CommonLogic.Utils
                 throw new ArgumentNullException("target_file_name");
             string _keyname, _valuename;
             ParseValueName(target_file_name, out _keyname, out _valuename);
-            RegistryKey _key = OpenSubKey(_keyname, true);
+            RegistryKey _key = OpenSubKey(_keyname, false);
             if (_key == null)
                 throw new KeyNotFoundException(_keyname);
             try
@@ -327,7 +327,8 @@ namespace Tortabex.Deployment.OSAL.CommonLogic.Utils
                         return (int)_key.GetValue(_valuename);
                     case Microsoft.Win32.RegistryValueKind.ExpandString:
                         kind = RegistryValueKind.ExpandString;
-                        return (string)_key.GetValue(_valuename);
+                        // Kept unexpanded, so writing it back with its kind gives the same value.
+                        return (string)_key.GetValue(_valuename, null, RegistryValueOptions.DoNotExpandEnvironmentNames);
                     case Microsoft.Win32.RegistryValueKind.MultiString:
                         kind = RegistryValueKind.Strings;
                         return (string[])_key.GetValue(_valuename);
