@@ -493,6 +493,13 @@ namespace Tortabex.Deployment.OSAL.CommonLogic.Providers
             EnterGlobalLock();
             try
             {
+                // Another thread may have loaded the product since the check above.
+                if (RunningRegisteredProducts.TryGetValue(productGuid, out runningRegisteredProduct))
+                {
+                    if (runningRegisteredProduct.Container.DeploymentPackage.ReadOnly && !readOnly)
+                        throw new InvalidOperationException(string.Format("Le produit {0} est chargé en lecture seule. La demande en accès lecture-écriture ne peut aboutir avant le déchargement préalable du produit chargé", productGuid));
+                    return runningRegisteredProduct;
+                }
                 RegistryKeyProfile registryProfile;
                 if (IsProductRegisteredUnWrapped(productGuid, out registryProfile) == false)
                     throw new Tortabex.Deployment.Common.Exceptions.ProductNotInstalledException(productGuid.ToString());
