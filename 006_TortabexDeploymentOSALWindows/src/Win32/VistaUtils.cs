@@ -41,10 +41,11 @@ namespace Tortabex.Deployment.OSAL.Windows.Win32
 				psi.Arguments = argList;
 				psi.WorkingDirectory = workingDirectory;
 				
-				System.Diagnostics.Process p = System.Diagnostics.Process.Start(psi);
-				
-				if (waitCompletion)
-					p.WaitForExit();
+				using (System.Diagnostics.Process p = System.Diagnostics.Process.Start(psi))
+				{
+					if (waitCompletion)
+						p.WaitForExit();
+				}
 				
 				return true;
 			}
