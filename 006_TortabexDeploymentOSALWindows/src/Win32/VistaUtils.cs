@@ -23,8 +23,9 @@ namespace Tortabex.Deployment.OSAL.Windows.Win32
 				for (int i = 0; i < args.Length; i++)
 				{
 					// Each argument is wrapped in quotes so embedded spaces survive, but an
-					// argument containing a quote is passed as is.
-					argList += "\"" + args[i] + "\"";
+					// argument containing a quote is passed as is. Trailing backslashes are doubled
+					// because the closing quote follows; for example, C:\dir\ becomes "C:\dir\\".
+					argList += "\"" + args[i] + new String('\\', args[i].Length - args[i].TrimEnd('\\').Length) + "\"";
 					
 					if (i + 1 < args.Length)
 						argList += " ";
