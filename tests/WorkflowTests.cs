@@ -56,6 +56,23 @@ namespace Tortabex.Tests
         }
 
         [Fact]
+        public void BranchesGivenAfterTheConditionalIsInTheListStepBackPastIt()
+        {
+            var conditional = (WorkflowStepConditional<string>)list[1];
+            conditional.IfTrue = new WorkflowStepSingle<string>(container, "licence");
+            conditional.IfFalse = new WorkflowStepSingle<string>(container, "readme");
+            foreach (var show in new[] { true, false })
+            {
+                showLicence = show;
+                container.Start();
+                container.Command_Next();
+                Assert.Equal(show ? "licence" : "readme", Current);
+                container.Command_Previous();
+                Assert.Equal("welcome", Current);
+            }
+        }
+
+        [Fact]
         public void CancelErrorAndTerminateGoToTheirEndStepsAndRefusedCommandsStay()
         {
             container.Start();

@@ -28,12 +28,12 @@ namespace Tortabex.Workflows
             set
             {
                 _ifTrue = value;
-                // A branch is given the conditional's current Next. Its Previous points at the
-                // conditional itself, so stepping back re-evaluates the condition.
+                // A branch is given the conditional's current Next and Previous, so stepping back
+                // from it goes past the conditional.
                 if (value != null)
                 {
                     value.Next = Next;
-                    value.Previous = this;
+                    value.Previous = Previous;
                 }
                 RaisePropertyChanged(nameof(IfTrue));
             }
@@ -51,7 +51,7 @@ namespace Tortabex.Workflows
                 if (value != null)
                 {
                     value.Next = Next;
-                    value.Previous = this;
+                    value.Previous = Previous;
                 }
                 RaisePropertyChanged(nameof(IfFalse));
             }
@@ -86,8 +86,7 @@ namespace Tortabex.Workflows
             }
             set
             {
-                // Setting Previous overwrites the branches' back link to the conditional, so after
-                // this both branches step back past it.
+                // Branches follow the conditional's Previous, so both step back past it.
                 base.Previous = value;
                 if (IfFalse != null)
                     IfFalse.Previous = value;
