@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using Tortabex.Deployment.OSAL;
 using Tortabex.Deployment.Package.Objects;
 using Tortabex.Deployment.UI;
+using Tortabex.Deployment.WizardWorkflows.Utils;
 using UI.WinForms.Dialogs;
 using UI.WinForms.Pages;
 using Xunit;
@@ -130,6 +131,14 @@ namespace Tortabex.Tests
         static string[] Args(TestPackage package, params string[] more)
         {
             return new[] { "-package=" + package.Path, "-basedir=" + Path.GetDirectoryName(package.Path) }.Concat(more).ToArray();
+        }
+
+        [Fact]
+        public void ACommandLineValueAfterItsNameKeepsItsDriveColon()
+        {
+            var cmd = new CommandLineParser(new[] { "-basedir", @"C:\Program Files\Setup", "-silent" });
+            Assert.Equal(@"C:\Program Files\Setup", cmd["basedir"]);
+            Assert.Equal("true", cmd["silent"]);
         }
 
         [Fact]

@@ -36,8 +36,12 @@ namespace Tortabex.Deployment.WizardWorkflows.Utils
       //   /param4=happy -param5 '--=nice=--'
       foreach (String Txt in Args)
       {
-        // Try to split the string.
-        Parts = Spliter.Split(Txt, 3);
+        // Try to split the string. Only a name starts with a dash or slash; any other text is a
+        // value, kept whole even with a colon in it (C:\Program Files).
+        if (Txt.StartsWith("-", StringComparison.Ordinal) || Txt.StartsWith("/", StringComparison.Ordinal))
+          Parts = Spliter.Split(Txt, 3);
+        else
+          Parts = new String[] { Txt };
 
         // One part means a bare value, two a name with no value, three a name with an inline
         // value.
