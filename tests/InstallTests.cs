@@ -166,6 +166,28 @@ namespace Tortabex.Tests
         }
 
         [Fact]
+        public void WithoutAPreferredVersionTheHighestInstalledRuntimeIsLoaded()
+        {
+            var folder = Sandbox.NewFolder();
+            File.WriteAllText(Path.Combine(folder, "runtime.dll"), "not an assembly");
+            var manager = DeploymentRuntimeManager.GetManager(false);
+            var versions = Enumerable.Range(1, 5).Select(i => new Version(9, 0, 0, i)).ToList();
+            try
+            {
+                // Each version's library fails to load and names the folder of the version picked.
+                foreach (var version in versions)
+                {
+                    manager.InstallAsVersion(new DirectoryInfo(folder).GetFiles(), version);
+                    Assert.Contains(version + "_", Assert.Throws<BadImageFormatException>(() => manager.Load()).FileName);
+                }
+            }
+            finally
+            {
+                versions.Where(manager.IsInstalled).ToList().ForEach(manager.Delete);
+            }
+        }
+
+        [Fact]
         public void TheConditionsAndCustomActionsOfAnAssemblyPackInThePackageRun()
         {
             var package = NewPackage(new Version(1, 0));

@@ -204,6 +204,8 @@ namespace Tortabex.Deployment.RuntimeManager
                 if (pdbDetected)
                 {
                     XmlDeploymentRuntime curRuntime = LoadDriverInfo(version);
+                    // An unreadable manifest leaves nothing to add the symbol files to.
+                    if (curRuntime == null) throw new InvalidRuntimeException(version.ToString());
                     if (!curRuntime.Debug)
                     {
                         foreach (FileInfo file in content)
@@ -260,17 +262,20 @@ namespace Tortabex.Deployment.RuntimeManager
                         {
                             if (file.Extension != null && file.Extension.Equals(".pdb", StringComparison.OrdinalIgnoreCase)) curRuntime.Debug = true;
                         }
+                        // Recorded before the copy, so the rollback also removes a partly written file.
+                        filesToDelete.Add(Path.Combine(destinationDirectory, file.Name));
                         file.CopyTo(Path.Combine(destinationDirectory, file.Name), false);
                         curRuntime.Files.Add(new XmlDeploymentFile()
                         {
                             AbsolutePath = Path.Combine(destinationDirectory, file.Name),
                             Size = file.Length,
-                            Assembly = file.Extension != null && file.Extension.Equals(".dll")
+                            Assembly = file.Extension != null && file.Extension.Equals(".dll", StringComparison.OrdinalIgnoreCase)
                         });
                     }
 
                     // The manifest is written last; a version only counts as installed once this
-                    // file exists.
+                    // file exists, so a partly written one is rolled back too.
+                    filesToDelete.Add(GetDriverPath(version));
                     SaveDriverInfo(version, curRuntime);
                 }
                 catch (Exception ex)
@@ -363,9 +368,10 @@ namespace Tortabex.Deployment.RuntimeManager
         /// <param name="preferedVersion"></param>
         public void Load(Version preferedVersion = null)
         {
-            // Order follows Directory.GetFiles and is not sorted, so the fallback picks the last
-            // listed manifest, not necessarily the highest version.
+            // Sorted, so the fallback picks the highest installed version whatever the order of
+            // Directory.GetFiles.
             List<Version> versions = LoadVersionsList();
+            versions.Sort();
             if (versions.Count < 1) throw new InvalidRuntimeException("Aucun runtime installé");
             if (preferedVersion != null && versions.Contains(preferedVersion))
             {
