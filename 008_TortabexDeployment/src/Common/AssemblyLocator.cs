@@ -30,13 +30,14 @@ namespace Tortabex.Deployment.Common
         private static Assembly CurrentDomain_AssemblyResolve(object sender, ResolveEventArgs args)
         {
             Assembly ass = null;
-            assemblies.TryGetValue(args.Name, out ass);
+            // Loads on other threads write the maps, so each access holds the lock.
+            lock (sync) assemblies.TryGetValue(args.Name, out ass);
             if (ass == null)
             {
                 try
                 {
                     AssemblyName assName = new AssemblyName(args.Name);
-                    softassemblies.TryGetValue(assName.Name.ToLower(), out ass);
+                    lock (sync) softassemblies.TryGetValue(assName.Name.ToLower(), out ass);
                 }
                 catch
                 {
@@ -48,8 +49,11 @@ namespace Tortabex.Deployment.Common
         private static void CurrentDomain_AssemblyLoad(object sender, AssemblyLoadEventArgs args)
         {
             Assembly ass = args.LoadedAssembly;
-            assemblies[ass.FullName] = ass;
-            softassemblies[ass.GetName().Name.ToLower()] = ass;
+            lock (sync)
+            {
+                assemblies[ass.FullName] = ass;
+                softassemblies[ass.GetName().Name.ToLower()] = ass;
+            }
         }
         private static object sync = new object();
     }
