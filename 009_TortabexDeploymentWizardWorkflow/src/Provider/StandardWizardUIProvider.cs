@@ -296,7 +296,8 @@ namespace Tortabex.Deployment.WizardWorkflows.Provider
         private void SaveAppliedFeaturesStateFromSource()
         {
             var mgr = Manager.MainProduct.FeaturesManager;
-            bool isCustomMode = WizardWorflow.IsIn_InstallCustomSetupMode == true;
+            // The same test as StartDeploymentProcess, so the flags follow the features installed.
+            bool isCustomMode = WizardWorflow.Can_InstallEditSelectedComponents && WizardWorflow.IsIn_InstallCustomSetupMode == true;
             // A tree copy happens only in custom mode with a source "Custom" root. Otherwise the
             // whole default feature is marked applied.
             if (isCustomMode && mgr.FindRootFeature(ProductSourceMode.Source, "Custom") != null)
