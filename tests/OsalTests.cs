@@ -9,7 +9,7 @@ using Xunit;
 namespace Tortabex.Tests
 {
     /// <summary>
-    /// The OS abstraction (004) and its common providers (005): path items, path templates, the
+    /// The OS abstraction (Tortabex.Deployment.OSAL) and its common providers (Tortabex.Deployment.OSAL.CommonLogic): path items, path templates, the
     /// registration lock.
     /// </summary>
     public class OsalTests

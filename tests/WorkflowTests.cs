@@ -5,7 +5,7 @@ using Xunit;
 namespace Tortabex.Tests
 {
     /// <summary>
-    /// The workflow engine (010) moving through a step list with conditional steps, and its ends.
+    /// The workflow engine (Tortabex.Workflows) moving through a step list with conditional steps, and its ends.
     /// </summary>
     public class WorkflowTests
     {
