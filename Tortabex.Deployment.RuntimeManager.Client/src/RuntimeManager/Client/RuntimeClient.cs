@@ -23,7 +23,7 @@ namespace Tortabex.Deployment.RuntimeManager.Client
         private static void LoadParameter(bool asAdmin, Version version, bool exige)
         {
             string baseDirectory = RuntimeBaseDirectoryGenerator.GetBaseDirectory(asAdmin);
-            if (!(Directory.Exists((baseDirectory))))
+            if (!Directory.Exists(baseDirectory))
             {
                 throw new DirectoryNotFoundException(baseDirectory);
             }
@@ -33,7 +33,7 @@ namespace Tortabex.Deployment.RuntimeManager.Client
                 try
                 {
                     string loaderName = Path.GetFileNameWithoutExtension(loaderFile);
-                    string versionText = (loaderName.Substring(0, (loaderName.Length - ".loader".Length)));
+                    string versionText = loaderName.Substring(0, loaderName.Length - ".loader".Length);
                     loaderVersions.Add(new Version(versionText));
                 }
                 catch (Exception ex)
