@@ -20,7 +20,7 @@ namespace Tortabex.Deployment.RuntimeManager.Client
             AssemblyLocator.Init();
         }
 
-        private static void LoadParameter(bool asAdmin, Version version, bool exige)
+        private static void LoadRuntimeCore(bool asAdmin, Version version, bool exige)
         {
             string baseDirectory = RuntimeBaseDirectoryGenerator.GetBaseDirectory(asAdmin);
             if (!Directory.Exists(baseDirectory))
@@ -45,10 +45,10 @@ namespace Tortabex.Deployment.RuntimeManager.Client
             if (loaderVersions.Count < 1)
                 throw new InvalidOperationException("Aucun runtime trouvé");
             Assembly.LoadFile(Path.Combine(baseDirectory, loaderVersions[loaderVersions.Count - 1].ToString() + ".loader.dll"));
-            LoadParameterWrap(asAdmin, version, exige);
+            LoadThroughManager(asAdmin, version, exige);
         }
 
-        private static void LoadParameterWrap(bool asAdmin, Version version, bool exige)
+        private static void LoadThroughManager(bool asAdmin, Version version, bool exige)
         {
             DeploymentRuntimeManager manager = DeploymentRuntimeManager.GetManager(asAdmin);
             if (exige)
@@ -59,12 +59,12 @@ namespace Tortabex.Deployment.RuntimeManager.Client
 
         public static void LoadRuntime(bool asAdmin, Version preferedVersion = null)
         {
-            LoadParameter(asAdmin, preferedVersion, false);
+            LoadRuntimeCore(asAdmin, preferedVersion, false);
         }
 
         public static void LoadExactRuntime(bool asAdmin, Version version)
         {
-            LoadParameter(asAdmin, version, true);
+            LoadRuntimeCore(asAdmin, version, true);
         }
 
         /// <summary>
