@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 
 #if CODE_ANALYSIS
@@ -13,13 +15,13 @@ namespace Tortabex.Deployment.RuntimeManager.Helpers
             string directory = "";
             if (isAdministrator)
             {
-                directory = global::System.Environment.SystemDirectory;
+                directory = Environment.SystemDirectory;
             }
             else
             {
-                directory = global::System.Environment.GetFolderPath(global::System.Environment.SpecialFolder.ApplicationData);
+                directory = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
             }
-            directory = string.Concat(directory, global::System.IO.Path.DirectorySeparatorChar, "ElleNia", global::System.IO.Path.DirectorySeparatorChar, "Configuration", global::System.IO.Path.DirectorySeparatorChar, "Runtime", global::System.IO.Path.DirectorySeparatorChar, "v2");
+            directory = string.Concat(directory, Path.DirectorySeparatorChar, "ElleNia", Path.DirectorySeparatorChar, "Configuration", Path.DirectorySeparatorChar, "Runtime", Path.DirectorySeparatorChar, "v2");
             return directory;
         }
     }
