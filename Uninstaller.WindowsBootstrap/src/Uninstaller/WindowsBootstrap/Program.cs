@@ -60,20 +60,20 @@ namespace Uninstaller.WindowsBootstrap
                 try
                 {
 
-                    UninstallerBinaryHeader header1 = new UninstallerBinaryHeader();
+                    UninstallerBinaryHeader header = new UninstallerBinaryHeader();
 
                     // The header comes from the entry executable's own file, so this only works on
                     // a binary that had Write applied.
-                    header1.Read();
+                    header.Read();
 
                     // The runtime is loaded before WrappedStart so that the setup types it uses
                     // can be resolved.
                     RuntimeClient.LoadRuntime(
-                        header1.IsAdministrator,
-                        header1.RuntimeVersion
+                        header.IsAdministrator,
+                        header.RuntimeVersion
                         );
 
-                    WrappedStart(args, header1);
+                    WrappedStart(args, header);
 
                 }
                 catch (Exception Ex)
@@ -85,14 +85,14 @@ namespace Uninstaller.WindowsBootstrap
 
         private static void ExecuteCommandLine(string cmdLine)
         {
-            ProcessStartInfo myProcess = new ProcessStartInfo();
+            ProcessStartInfo startInfo = new ProcessStartInfo();
 
             // /C makes cmd.exe exit after the command finishes, so WaitForExit returns.
-            myProcess.Arguments = "/C " + cmdLine;
-            myProcess.FileName = "cmd.exe";
-            myProcess.WindowStyle = ProcessWindowStyle.Hidden;
+            startInfo.Arguments = "/C " + cmdLine;
+            startInfo.FileName = "cmd.exe";
+            startInfo.WindowStyle = ProcessWindowStyle.Hidden;
 
-            Process commandProcess = Process.Start(myProcess);
+            Process commandProcess = Process.Start(startInfo);
             commandProcess.WaitForExit();
 
         }
