@@ -118,9 +118,9 @@ namespace Tortabex.Deployment.Assistant
       //Load first package
       MainProduct = DeploymentManager.Package[MainProductGuid];
       //Main product name
-      string tmpProductName = GetString("DisplayedProductName");
+      string displayedProductName = GetString("DisplayedProductName");
       // A missing or empty DisplayedProductName resource falls back to the default product name.
-      MainProductName = string.IsNullOrEmpty(tmpProductName) ? MainProduct.DefaultProduct.ProductName : tmpProductName;
+      MainProductName = string.IsNullOrEmpty(displayedProductName) ? MainProduct.DefaultProduct.ProductName : displayedProductName;
       //Administrator dependency check
       if (MainProduct.DefaultProduct.IsAdministratorPackage && !OSALProvider.CurrentProvider.CurrentPlatformProvider.UserRightsProvider.HasAdministratorRights)
       {

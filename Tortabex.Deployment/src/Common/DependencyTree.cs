@@ -33,7 +33,7 @@ namespace Tortabex.Deployment.Common
         /// </summary>
         public virtual DependencyItem[] Linearize()
         {
-            Dictionary<DependencyItem, List<DependencyItem>> dic = new Dictionary<DependencyItem, List<DependencyItem>>(); //l'objet et la liste des dépendences
+            Dictionary<DependencyItem, List<DependencyItem>> remainingDependencies = new Dictionary<DependencyItem, List<DependencyItem>>(); //l'objet et la liste des dépendences
 
 
 
@@ -45,7 +45,7 @@ namespace Tortabex.Deployment.Common
 
                 // Dependencies are copied so that Linearize strips the working lists and never the
                 // items' own lists.
-                dic[element] = new List<DependencyItem>(element.Dependencies.ToArray());
+                remainingDependencies[element] = new List<DependencyItem>(element.Dependencies.ToArray());
             }
 
 
@@ -58,13 +58,13 @@ namespace Tortabex.Deployment.Common
 
             // Each pass removes all items with no open dependencies; for A<-B<-C the passes yield
             // [A], [B], [C].
-            while (dic.Count > 0)
+            while (remainingDependencies.Count > 0)
             {
 
                 available = false;
                 current_pass.Clear();
 
-                foreach (var element in dic)
+                foreach (var element in remainingDependencies)
                 {
                     //cherchons les éléments disponibles
                     if (element.Value.Count < 1)
@@ -84,19 +84,19 @@ namespace Tortabex.Deployment.Common
 
                     throw new InvalidDependencyTreeException()
                     {
-                        CurrentState = dic
+                        CurrentState = remainingDependencies
                     };
                 }
 
                 // les ajoutes à la liste résultat
                 foreach (var element in current_pass)
-                    dic.Remove(element);
+                    remainingDependencies.Remove(element);
 
                 result.AddRange(current_pass.ToArray());
 
 
                 //supprime les dépendence satisfaites
-                foreach (var element in dic)
+                foreach (var element in remainingDependencies)
                 {
                     // Satisfied dependencies are removed by reference, because DependencyItem does
                     // not override equality.
@@ -125,7 +125,7 @@ namespace Tortabex.Deployment.Common
             if (item != null)
             {
                 //search for null values
-                item.Dependencies.RemoveAll(p_item => p_item == null);
+                item.Dependencies.RemoveAll(dependency => dependency == null);
             }
         }
 

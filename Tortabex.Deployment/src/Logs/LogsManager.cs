@@ -137,14 +137,14 @@ namespace Tortabex.Deployment.Logs
             if (di.Exists == false)
                 di.Create();
 
-            int I = 0;
+            int counter = 0;
             String filename = "";
             do
             {
                 // Counter is appended to the date text, giving "…0.log", "…1.log" until a name is
                 // free.
-                filename = LogName + I.ToString() + ".log";
-                I++;
+                filename = LogName + counter.ToString() + ".log";
+                counter++;
             } while (File.Exists(Path.Combine(di.FullName, filename)));
 
             FileInfo file = new FileInfo(Path.Combine(di.FullName, filename));
