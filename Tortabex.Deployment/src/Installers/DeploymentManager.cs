@@ -779,7 +779,7 @@ namespace Tortabex.Deployment.Installers
 
             while (productsToPrepare.Count > 0 && !CancelProvider.CancelPending)
             {
-                ProductInstallationPackage current = (this.Package[productsToPrepare.Dequeue(), true]);
+                ProductInstallationPackage current = this.Package[productsToPrepare.Dequeue(), true];
                 if (!productsComponentsOrdered.ContainsKey(current.ProductGuid))
                 {
                     state.actionDescription = GetString(null, "Sequencer_PublishingApplication", current.DefaultProduct.ProductName);

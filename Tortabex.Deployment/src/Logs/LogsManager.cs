@@ -147,9 +147,7 @@ namespace Tortabex.Deployment.Logs
                 counter++;
             } while (File.Exists(Path.Combine(di.FullName, filename)));
 
-            FileInfo file = new FileInfo(Path.Combine(di.FullName, filename));
-
-            return file;
+            return new FileInfo(Path.Combine(di.FullName, filename));
         }
         #endregion
 
