@@ -77,8 +77,7 @@ namespace Tortabex.Deployment.Installers.Components
                 bool ret = false;
                 if (product.EvaluateCondition(component_target.InstallationConditionId, ObjectAction.Install, component_target))
                 {
-                    ObjectAction action = ObjectAction.Install;
-                    ret = GenericComponentAction(product, component_target, action);
+                    ret = GenericComponentAction(product, component_target, ObjectAction.Install);
 
                     System.Diagnostics.Trace.WriteLine(string.Format("InstallComponent, Component:{0} ({1}), Success:{2}", component_target.ComponentName, component_target.ComponentGuid, ret));
                 }
@@ -122,8 +121,7 @@ namespace Tortabex.Deployment.Installers.Components
                 bool ret = false;
                 if (product.EvaluateCondition(component_target.UnInstallationConditionId, ObjectAction.Delete, component_target))
                 {
-                    ObjectAction action = ObjectAction.Delete;
-                    ret = GenericComponentAction(product, component_target, action);
+                    ret = GenericComponentAction(product, component_target, ObjectAction.Delete);
 
                     System.Diagnostics.Trace.WriteLine(string.Format("UnInstallComponent, Component:{0} ({1}), Success:{2}", component_target.ComponentName, component_target.ComponentGuid, ret));
                 }
@@ -220,14 +218,13 @@ namespace Tortabex.Deployment.Installers.Components
 
                 if (dirAction.Value != ObjectAction.Ignore)
                 {
-                    ObjectAction ca = dirAction.Value;
                     if (!DirectoriesInstaller.Directory_AfterAction(product, component_target, dirAction.Key, dirAction.Value))
                         return false;
 
                     if (dirAction.Value == ObjectAction.Install)
-                        product.ExecuteCustomAction(dirAction.Key.Events.CustomActionId_AfterInstall, ca, component_target, dirAction.Key);
+                        product.ExecuteCustomAction(dirAction.Key.Events.CustomActionId_AfterInstall, dirAction.Value, component_target, dirAction.Key);
                     else
-                        product.ExecuteCustomAction(dirAction.Key.Events.CustomActionId_AfterDelete, ca, component_target, dirAction.Key);
+                        product.ExecuteCustomAction(dirAction.Key.Events.CustomActionId_AfterDelete, dirAction.Value, component_target, dirAction.Key);
                 }
                 this.Package.Manager.ProgressState.IncProgress(1);
             }
