@@ -63,7 +63,7 @@ namespace Tortabex.Deployment.Installers.RollBack.RollBackItems
         public override void Execute(RollBackProvider provider)
         {
             // Get the Media information
-            ProductSourceMode sourceMode = ((MediasLoader.IsMediaEmbedded(Backup.mediaId)) ? ProductSourceMode.Instance : ProductSourceMode.Installation);
+            ProductSourceMode sourceMode = MediasLoader.IsMediaEmbedded(Backup.mediaId) ? ProductSourceMode.Instance : ProductSourceMode.Installation;
             MediaLoaderItem mediaObject = MediasLoader.LoadMedia(Backup.mediaId, sourceMode, false);
 
             // A missing media stops the rollback, because the file cannot be restored without it.
@@ -103,7 +103,7 @@ namespace Tortabex.Deployment.Installers.RollBack.RollBackItems
             if (DeleteBackupOnFinalize)
             {
                 // Get the Media information
-                ProductSourceMode sourceMode = ((MediasLoader.IsMediaEmbedded(Backup.mediaId)) ? ProductSourceMode.Instance : ProductSourceMode.Installation);
+                ProductSourceMode sourceMode = MediasLoader.IsMediaEmbedded(Backup.mediaId) ? ProductSourceMode.Instance : ProductSourceMode.Installation;
                 MediaLoaderItem mediaObject = MediasLoader.LoadMedia(Backup.mediaId, sourceMode, false);
 
                 if (mediaObject == null)
