@@ -69,13 +69,13 @@ namespace Tortabex.Deployment.Installers.Medias.Providers.ExternalRaw
         {
             if( String.IsNullOrEmpty(this.Path))
             {
-                string filename = "_" + ((Tortabex.Data.IChildElement)this.Key).Name + ".dat";
+                string filename = "_" + this.Key.Name + ".dat";
                 if( File.Exists( System.IO.Path.Combine(this.BaseDirectory,filename)))
                 {
                     int c = 2;
                     do
                     {
-                        filename = string.Format("_{0} {1}.dat", ((Tortabex.Data.IChildElement)this.Key).Name, c++);
+                        filename = string.Format("_{0} {1}.dat", this.Key.Name, c++);
                     } while (File.Exists(System.IO.Path.Combine(this.BaseDirectory, filename)));
                 }
                 this.Path = filename;
