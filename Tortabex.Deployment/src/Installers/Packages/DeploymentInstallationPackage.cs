@@ -50,9 +50,7 @@ namespace Tortabex.Deployment.Installers.Packages
                 if (productGuid == Guid.Empty)
                     throw new ArgumentNullException("productGuid");
 
-                ProductInstallationPackage res = null;
-
-                res = FindProduct(productGuid);
+                ProductInstallationPackage res = FindProduct(productGuid);
 
                 if (res != null)
                     return res;
