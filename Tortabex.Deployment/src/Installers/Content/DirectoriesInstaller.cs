@@ -277,7 +277,7 @@ namespace Tortabex.Deployment.Installers.Content
                                 Trace.WriteLine("Delayed Move from {0} scheduling failure, not supported");
                                 (new FileInfo(temp_file) { Attributes = FileAttributes.Normal }).Delete();
 
-                                this.Package.Manager.MessagesManager.OnCannotRestoreFile(directory.DirectoryType, file_path, error); ;
+                                this.Package.Manager.MessagesManager.OnCannotRestoreFile(directory.DirectoryType, file_path, error);
                             }
 
 
