@@ -368,24 +368,24 @@ namespace Tortabex.Deployment.Installers.Content
                 #endregion
 
                 //Load content
-                var op_data = ProductSourceMode.AlwaysOutLocal;
+                var source_mode = ProductSourceMode.AlwaysOutLocal;
                 // Embedded media are read from the local package; otherwise the media is loaded
                 // from outside it.
-                if (product.MediasLoader.IsMediaEmbedded(file.Data.MediaId)) op_data = ProductSourceMode.AlwaysInLocal;
+                if (product.MediasLoader.IsMediaEmbedded(file.Data.MediaId)) source_mode = ProductSourceMode.AlwaysInLocal;
 
                 var ar = file.Data;
-                var media_file = product.MediasLoader.LoadMedia(ar.MediaId, op_data, false);
+                var media_file = product.MediasLoader.LoadMedia(ar.MediaId, source_mode, false);
                 if (media_file == null) throw new InvalidDataException(string.Format("MediaNotFound Id:{0} FileRef:{1}\\{2}", ar.MediaId, directory.ComponentQualifiedFullPackagePath, file.Name));
 
 
-                var dt = media_file.Instance[ar.ElementId, false];
+                var file_data = media_file.Instance[ar.ElementId, false];
 
 
 
                 //gestion du fichier d'installation
-                using (Stream data_stream = dt.OpenBlob(false))
+                using (Stream data_stream = file_data.OpenBlob(false))
                 {
-                    Directory_ProcessInstall_ManagedFileInstall(product, directory, file, file_path, media_file, dt, data_stream);
+                    Directory_ProcessInstall_ManagedFileInstall(product, directory, file, file_path, media_file, file_data, data_stream);
                 }
 
 
@@ -542,7 +542,7 @@ namespace Tortabex.Deployment.Installers.Content
                 // are created and logged for removal.
                 var dir_parts = OSALProvider.PlatformProvider.DirectoriesProvider.SplitPath(dir_path, directory.DirectoryType);
 
-                var market_delete_list = directory.Component;
+                var component = directory.Component;
 
                 //itération de chaque dossier de la chaine
                 if (dir_parts == null || dir_parts.Length < 1) throw new InvalidPathSyntaxException(string.Format("Le dossier '{0}' a un chemin vide", directory.ComponentQualifiedFullPackagePath));
@@ -564,7 +564,7 @@ namespace Tortabex.Deployment.Installers.Content
                         {
                             // Only folders created here are logged, so RemoveCreatedPaths never
                             // deletes folders that already existed.
-                            market_delete_list.SystemPathsLogs.Add(currentdir_path);
+                            component.SystemPathsLogs.Add(currentdir_path);
                             this.Sequencer.Package.Manager.RollBackProvider.RecordAction(new RollBack_DirectoryCreate(currentdir_path));
                         }
                         else
@@ -603,11 +603,11 @@ namespace Tortabex.Deployment.Installers.Content
             // i only advances on failure, because RemoveAt shifts the next item into slot i.
             for (int i = 0; i < pathlist.Count; )
             {
-                var obj = pathlist[i];
-                Trace.WriteLine(string.Format("DeleteDirectory, Type:{0}, Path:{1}", obj.PathType, obj.TargetPath));
+                var path = pathlist[i];
+                Trace.WriteLine(string.Format("DeleteDirectory, Type:{0}, Path:{1}", path.PathType, path.TargetPath));
 
                 // supression du dossier
-                if (OSALProvider.PlatformProvider.DirectoriesProvider.DeleteDirectory(obj))
+                if (OSALProvider.PlatformProvider.DirectoriesProvider.DeleteDirectory(path))
                     pathlist.RemoveAt(i);
                 else
                     i++;
