@@ -131,14 +131,14 @@ namespace Tortabex.Deployment.Installers.Sequencing
             foreach (var produit in products)
                 foreach (var pdep in produit.Value)
                 {
-                    DependencyTree<ProductInstallationPackage>.DependencyItem compo;
+                    DependencyTree<ProductInstallationPackage>.DependencyItem dependencyItem;
                     // A dependency on a product that is not in the input array throws instead of
                     // being silently dropped.
-                    if (!oitems.TryGetValue(pdep, out compo))
+                    if (!oitems.TryGetValue(pdep, out dependencyItem))
                         throw new ProductNotFoundException(String.Format("{0} from {1}",
                             pdep,
                             produit.Key.ProductGuid));
-                    oitems[produit.Key.ProductGuid].Dependencies.Add(compo);
+                    oitems[produit.Key.ProductGuid].Dependencies.Add(dependencyItem);
                 }
 
             var linearized = tree.Linearize();
@@ -185,17 +185,17 @@ namespace Tortabex.Deployment.Installers.Sequencing
             out Guid[] detectedInstallationDependencies,
             bool reverse = false)
         {
-            Product productXd;
+            Product productData;
             if (mode == ProductSourceMode.Insalled)
             {
                 // Each mode validates only the product side it is about to read.
                 product.ValidateStateDependency(false, true);
-                productXd = product.InstalledProduct;
+                productData = product.InstalledProduct;
             }
             else if (mode == ProductSourceMode.Source)
             {
                 product.ValidateStateDependency(true, false);
-                productXd = product.SourceProduct;
+                productData = product.SourceProduct;
             }
             else
                 throw new NotSupportedException(mode.ToString());
@@ -220,7 +220,7 @@ namespace Tortabex.Deployment.Installers.Sequencing
 
             // All nodes are created before linking so that forward references between components
             // resolve.
-            foreach (var comp in productXd.Components.Entries)
+            foreach (var comp in productData.Components.Entries)
                 tree.Elements.Add(oitems[comp.Key] = new DependencyTree<SequenceItem<Component>>.DependencyItem(
                     new SequenceItem<Component>{Item = comp.Value}));
             
