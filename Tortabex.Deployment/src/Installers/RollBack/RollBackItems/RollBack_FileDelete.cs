@@ -71,14 +71,14 @@ namespace Tortabex.Deployment.Installers.RollBack.RollBackItems
                 throw new InvalidOperationException(string.Format("RollBackError : MediaRef Not Found. FileType:{0} Path:{1} MediaId:{2} MediaElement:{3}", Item.PathType, Item.TargetPath, Backup.mediaId, Backup.elementId));
 
             // Get the content of the archive element
-            var backup_properties = mediaObject.Instance[Backup.elementId, false];
+            var backup_element = mediaObject.Instance[Backup.elementId, false];
             // The stream is disposed in the finally block even when the write fails.
-            Stream backup_stream = backup_properties.OpenBlob(false);
+            Stream backup_stream = backup_element.OpenBlob(false);
             try
             {
                 // Decompresses with the media's compression type while writing the file back to
                 // its original path.
-                OSALProvider.PlatformProvider.SpecialIOProvider.WriteFile(Item.PathType, Item.TargetPath, FileAttributes, FileProperties, backup_stream, backup_properties.PropertiesKey, mediaObject.Informations.CompressionType);
+                OSALProvider.PlatformProvider.SpecialIOProvider.WriteFile(Item.PathType, Item.TargetPath, FileAttributes, FileProperties, backup_stream, backup_element.PropertiesKey, mediaObject.Informations.CompressionType);
             }
             finally
             {
@@ -90,7 +90,7 @@ namespace Tortabex.Deployment.Installers.RollBack.RollBackItems
             if (DeleteBackupOnFinalize)
             {
                 // delete backup
-                backup_properties.Delete();
+                backup_element.Delete();
             }
         }
 
@@ -110,10 +110,10 @@ namespace Tortabex.Deployment.Installers.RollBack.RollBackItems
                     return;
 
                 // Get the content of the archive element
-                var backup_properties = mediaObject.Instance[Backup.elementId, false];
+                var backup_element = mediaObject.Instance[Backup.elementId, false];
 
                 // delete backup
-                backup_properties.Delete();
+                backup_element.Delete();
             }
         }
         #endregion
