@@ -92,17 +92,17 @@ namespace Tortabex.Deployment.Installers.Packages
             if (source == null)
                 throw new ArgumentNullException("source");
 
-            ProductInstallationPackage rp = FindProduct(source.ProductGuid);
+            ProductInstallationPackage productPackage = FindProduct(source.ProductGuid);
 
-            if (rp == null)
+            if (productPackage == null)
             {
-                rp = new ProductInstallationPackage(this, source, null, BaseDirectory);
-                this.ProductsList.Add(rp);
+                productPackage = new ProductInstallationPackage(this, source, null, BaseDirectory);
+                this.ProductsList.Add(productPackage);
             }
-            else if (rp.SourceProduct == null)
-                rp.SourceProduct = source;
+            else if (productPackage.SourceProduct == null)
+                productPackage.SourceProduct = source;
 
-            return rp;
+            return productPackage;
         }
 
         /// <summary>
@@ -119,25 +119,25 @@ namespace Tortabex.Deployment.Installers.Packages
             if (!OSALProvider.PlatformProvider.RegistrationProvider.IsProductRegistered(productGuid))
                 throw new ProductNotInstalledException(productGuid.ToString());
 
-            ProductInstallationPackage rp = FindProduct(productGuid);
+            ProductInstallationPackage productPackage = FindProduct(productGuid);
             
-            // if no rp, or if no InstalledProduct
-            if ((rp == null) || (rp.InstalledProduct == null))
+            // if no productPackage, or if no InstalledProduct
+            if ((productPackage == null) || (productPackage.InstalledProduct == null))
             {
-                Product op = (Product)OSALProvider.PlatformProvider.RegistrationProvider.OpenRegisteredProduct(productGuid, readOnly);
+                Product installedProduct = (Product)OSALProvider.PlatformProvider.RegistrationProvider.OpenRegisteredProduct(productGuid, readOnly);
 
-                if (rp == null)
+                if (productPackage == null)
                 {
-                    rp = new ProductInstallationPackage(this, null, op, BaseDirectory);
-                    ProductsList.Add(rp);
+                    productPackage = new ProductInstallationPackage(this, null, installedProduct, BaseDirectory);
+                    ProductsList.Add(productPackage);
                 }
                 else
                 {
-                    rp.InstalledProduct = op;
+                    productPackage.InstalledProduct = installedProduct;
                 }
             }
 
-            return rp;
+            return productPackage;
         }
 
         internal void RemoveLoadedProduct(ProductInstallationPackage pPackage)
