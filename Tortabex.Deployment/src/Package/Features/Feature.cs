@@ -23,7 +23,7 @@ namespace Tortabex.Deployment.Package.Features
         #endregion
 
         public Feature(FeaturesContainerTree container, IEntry key)
-            : base((TreeObject<Feature>)container, key)
+            : base(container, key)
         {
             this.IncludedComponents = new ListObject<Guid>(base.Key.Property("content"));
             this.PropertiesKey = base.Key.Property("properties");

@@ -218,7 +218,7 @@ namespace Tortabex.Deployment.Package.Resources
         {
             // A culture with an empty name is stored under the invariant key name. This mapping
             // reverses MapKeyForName.
-            return (string.IsNullOrEmpty(key.Name)) ? InvariantCultureKeyName : key.Name;
+            return string.IsNullOrEmpty(key.Name) ? InvariantCultureKeyName : key.Name;
         }
 
         protected override ResourceDictionary ObjectForKey(DeploymentCultureInfo key, IEntry entry)
