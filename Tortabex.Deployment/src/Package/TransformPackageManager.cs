@@ -47,11 +47,9 @@ namespace Tortabex.Deployment.Package
             if (source == null)
                 throw new ArgumentNullException("source");
 
-            Product source_Product;
             Product target_Product;
-            foreach (Product pi in source.Products.Items)
+            foreach (Product source_Product in source.Products.Items)
             {
-                source_Product = pi;
                 // Looks up the product with create enabled, so a product that exists only in the
                 // source is added to Target before its parts are merged.
                 target_Product = Target.Products[source_Product.ProductGuid, true];
@@ -163,19 +161,15 @@ namespace Tortabex.Deployment.Package
         /// </summary>
         private void ApplyTransform_Actions(ExternalAssemblyActionReferenceListContainer src, ExternalAssemblyActionReferenceListContainer dst)
         {
-            ExternalAssemblyActionReferenceList src_Reflist;
             ExternalAssemblyActionReferenceList dst_reflist;
 
-            ExternalAssemblyActionReference src_ActionRef;
             ExternalAssemblyActionReference dst_ActionRef;
 
-            foreach (ExternalAssemblyActionReferenceList reflist in src.Items)
+            foreach (ExternalAssemblyActionReferenceList src_Reflist in src.Items)
             {
-                src_Reflist = reflist;
                 dst_reflist = dst[src_Reflist.Name, true];
-                foreach (ExternalAssemblyActionReference src_Ref in src_Reflist.Items)
+                foreach (ExternalAssemblyActionReference src_ActionRef in src_Reflist.Items)
                 {
-                    src_ActionRef = src_Ref;
                     dst_ActionRef = dst_reflist[src_ActionRef.Name, true];
 
                     src_ActionRef.ExportDefinedProperties(dst_ActionRef);
