@@ -66,7 +66,7 @@ namespace Tortabex.Deployment.Package.Files
                 Backup = new BackupDataObject(backupEntry);
                 // When the backup is deleted, the reference is cleared so that HasBackup turns
                 // false again.
-                Backup.OnAfterDelete += (a, b) =>
+                Backup.OnAfterDelete += (sender, e) =>
                 {
                     Backup = null;
                 };
@@ -82,7 +82,7 @@ namespace Tortabex.Deployment.Package.Files
             {
                 // As in the constructor, deleting the backup clears the reference.
                 Backup = new BackupDataObject(Key.Child("backup"));
-                Backup.OnAfterDelete += (a, b) =>
+                Backup.OnAfterDelete += (sender, e) =>
                 {
                     Backup = null;
                 };
@@ -137,14 +137,14 @@ namespace Tortabex.Deployment.Package.Files
         {
             get
             {
-                var tgname = TargetName;
+                var targetName = TargetName;
                 // An empty stored target falls back to Name unless empty targets are allowed. For
                 // example, TargetName "" with the flag off gives Name, and with the flag on gives
                 // "".
-                if (String.IsNullOrEmpty(tgname) && !CanHaveEmptyTargetName)
+                if (String.IsNullOrEmpty(targetName) && !CanHaveEmptyTargetName)
                     return Name;
                 else
-                    return tgname;
+                    return targetName;
             }
         }
 

@@ -61,17 +61,17 @@ namespace Tortabex.Deployment.Package.Resources
         /// </summary>
         public void RefreshAvailableCultures()
         {
-            List<DeploymentCultureInfo> l = new List<DeploymentCultureInfo>();
-            foreach (string fieldName in Key.GetChildNames())
+            List<DeploymentCultureInfo> cultures = new List<DeploymentCultureInfo>();
+            foreach (string childName in Key.GetChildNames())
             {
                 try
                 {
-                    if (!InvariantCultureKeyName.Equals(fieldName, StringComparison.OrdinalIgnoreCase))
-                        l.Add(new DeploymentCultureInfo(fieldName));
+                    if (!InvariantCultureKeyName.Equals(childName, StringComparison.OrdinalIgnoreCase))
+                        cultures.Add(new DeploymentCultureInfo(childName));
                 }
                 catch { }
             }
-            AvailableCultures = l.ToArray();
+            AvailableCultures = cultures.ToArray();
         }
 
 
@@ -79,7 +79,7 @@ namespace Tortabex.Deployment.Package.Resources
 
         public string Parse(string content)
         {
-            string sss;
+            string resourceKey;
 
             if (!string.IsNullOrEmpty(content))
             {
@@ -91,8 +91,8 @@ namespace Tortabex.Deployment.Package.Resources
 
                 foreach (System.Text.RegularExpressions.Match m in mc)
                 {
-                    sss = m.Value.Substring("{res:".Length, m.Value.Length - 1 - "{res:".Length);
-                    content = content.Replace(m.Value, GetString(sss));
+                    resourceKey = m.Value.Substring("{res:".Length, m.Value.Length - 1 - "{res:".Length);
+                    content = content.Replace(m.Value, GetString(resourceKey));
                 }
             }
             return content;
@@ -170,21 +170,21 @@ namespace Tortabex.Deployment.Package.Resources
             if (string.IsNullOrEmpty(key))
                 throw new ArgumentNullException("key");
 
-            ResourceDictionary rd;
+            ResourceDictionary dictionary;
 
-            if (TryGetItem(CurrentCulture, out rd))
+            if (TryGetItem(CurrentCulture, out dictionary))
             {
-                Stream s = rd.GetBlob(key);
-                if (s != null)
-                    return s;
+                Stream blob = dictionary.GetBlob(key);
+                if (blob != null)
+                    return blob;
             }
 
             // fallback to Invariant
             if (!string.IsNullOrEmpty(CurrentCulture.Name))
             {
-                if (TryGetItem(DeploymentCultureInfo.InvariantCulture, out rd))
+                if (TryGetItem(DeploymentCultureInfo.InvariantCulture, out dictionary))
                 {
-                    return rd.GetBlob(key);
+                    return dictionary.GetBlob(key);
                 }
                 else
                     return null;
