@@ -119,8 +119,8 @@ namespace Tortabex.Deployment.OSAL
 				assemblyPath = System.IO.Path.Combine(assemblyPath, "Tortabex.Deployment.OSAL." + platform_suffix + ".dll");
 				if (System.IO.File.Exists(assemblyPath))
                 {
-					System.Reflection.Assembly ppvAssembly = System.Reflection.Assembly.LoadFile(assemblyPath);
-                    Type providerClass = ppvAssembly.GetType(string.Format(DllClassName, platform_suffix));
+					System.Reflection.Assembly platformAssembly = System.Reflection.Assembly.LoadFile(assemblyPath);
+                    Type providerClass = platformAssembly.GetType(string.Format(DllClassName, platform_suffix));
                     if (providerClass != null)
                     {
                         // Only a public parameterless constructor is accepted; otherwise the
