@@ -25,7 +25,7 @@ namespace Tortabex.Deployment.OSAL.IO
             SystemPathItem result = new SystemPathItem();
             // Layout is one DirectoryType byte followed by the attributed string; it must stay in
             // step with ToStream.
-            result.PathType = (DirectoryType)((byte)source.ReadByte());
+            result.PathType = (DirectoryType)source.ReadByte();
             result.TargetPath = Data.DataFormatProviders.Providers.DatabaseStringWriter.ReadStringAttributed(source, 32768);
 
             return result;
