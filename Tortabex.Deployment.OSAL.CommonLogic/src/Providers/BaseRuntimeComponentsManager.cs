@@ -18,46 +18,46 @@ namespace Tortabex.Deployment.OSAL.CommonLogic.Providers
         /// </summary>
         public virtual string[] EnumRuntimeFiles(bool includeDebugInformations = true)
         {
-            List<Assembly> asses = new List<Assembly>();
-            Queue<Assembly> nxt = new Queue<Assembly>();
-            nxt.Enqueue(typeof(DeploymentPackage).Assembly);
-            nxt.Enqueue(OSALProvider.CurrentProvider.CurrentPlatformProvider.GetType().Assembly);
+            List<Assembly> assemblies = new List<Assembly>();
+            Queue<Assembly> pending = new Queue<Assembly>();
+            pending.Enqueue(typeof(DeploymentPackage).Assembly);
+            pending.Enqueue(OSALProvider.CurrentProvider.CurrentPlatformProvider.GetType().Assembly);
             Assembly _currentAssembly, _referencedAssembly;
-            while (nxt.Count > 0)
+            while (pending.Count > 0)
             {
-                _currentAssembly = nxt.Dequeue();
+                _currentAssembly = pending.Dequeue();
                 // Shared references reach the queue more than once; this check keeps each assembly
                 // listed once and ends the walk on reference cycles.
-                if (asses.Contains(_currentAssembly)) continue;
-                asses.Add(_currentAssembly);
-                foreach (var ass in _currentAssembly.GetReferencedAssemblies())
+                if (assemblies.Contains(_currentAssembly)) continue;
+                assemblies.Add(_currentAssembly);
+                foreach (var reference in _currentAssembly.GetReferencedAssemblies())
                 {
                     // Assembly.Load throws when a reference cannot be resolved, so the
                     // missing-reference exception here is only a fallback.
-                    _referencedAssembly = Assembly.Load(ass);
+                    _referencedAssembly = Assembly.Load(reference);
                     if (_referencedAssembly == null)
                     {
-                        throw new MissingRuntimeReferenceException(ass.FullName);
+                        throw new MissingRuntimeReferenceException(reference.FullName);
                     }
                     else if (_referencedAssembly.GlobalAssemblyCache) continue;
-                    nxt.Enqueue(_referencedAssembly);
+                    pending.Enqueue(_referencedAssembly);
                 }
             }
-            List<string> rest = new List<string>();
-            string _psFile;
-            foreach (var asm in asses)
+            List<string> files = new List<string>();
+            string symbolsFile;
+            foreach (var asm in assemblies)
             {
-                rest.Add(asm.Location);
+                files.Add(asm.Location);
                 if (includeDebugInformations)
                 {
                     // A symbols file sits next to its assembly with the same base name, e.g.
                     // Foo.dll gives Foo.pdb; absent ones are simply left out.
-                    _psFile = Path.ChangeExtension(asm.Location, "pdb");
-                    if (File.Exists(_psFile))
-                        rest.Add(_psFile);
+                    symbolsFile = Path.ChangeExtension(asm.Location, "pdb");
+                    if (File.Exists(symbolsFile))
+                        files.Add(symbolsFile);
                 }
             }
-            return rest.ToArray();
+            return files.ToArray();
         }
 
         /// <summary>
@@ -66,13 +66,13 @@ namespace Tortabex.Deployment.OSAL.CommonLogic.Providers
         /// </summary>
         public virtual void InstallRuntime(bool asAdmin, bool includeDebugInfo = true)
         {
-            List<FileInfo> nfi = new List<FileInfo>();
+            List<FileInfo> fileInfos = new List<FileInfo>();
             foreach (var f in EnumRuntimeFiles(includeDebugInfo))
             {
-                nfi.Add(new FileInfo(f));
+                fileInfos.Add(new FileInfo(f));
             }
             DeploymentRuntimeManager mgr = DeploymentRuntimeManager.GetManager(asAdmin);
-            mgr.Install(nfi.ToArray());
+            mgr.Install(fileInfos.ToArray());
         }
     }
 }
