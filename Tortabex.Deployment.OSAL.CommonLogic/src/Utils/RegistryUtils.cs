@@ -316,8 +316,8 @@ namespace Tortabex.Deployment.OSAL.CommonLogic.Utils
             try
             {
                 // Unknown and other registry kinds have no counterpart and are refused.
-                Microsoft.Win32.RegistryValueKind rkKindSQR = _key.GetValueKind(_valuename);
-                switch (rkKindSQR)
+                Microsoft.Win32.RegistryValueKind nativeKind = _key.GetValueKind(_valuename);
+                switch (nativeKind)
                 {
                     case Microsoft.Win32.RegistryValueKind.Binary:
                         kind = RegistryValueKind.Bin;
@@ -340,7 +340,7 @@ namespace Tortabex.Deployment.OSAL.CommonLogic.Utils
                         return (string)_key.GetValue(_valuename);
                     case Microsoft.Win32.RegistryValueKind.Unknown:
                     default:
-                        throw new NotSupportedException(rkKindSQR.ToString());
+                        throw new NotSupportedException(nativeKind.ToString());
                 }
             }
             finally
