@@ -88,7 +88,7 @@ namespace Tortabex.Deployment.OSAL.CommonLogic.Providers
                     ReplaceElem( ref PathFmt, ph.Key, ph.Value );
             }
 
-            return PathFmt = ParseSystemPaths( PathFmt );
+            return ParseSystemPaths( PathFmt );
         }
 
         public virtual void AddRegisteredVariable(string variable, string value)

@@ -133,8 +133,7 @@ namespace Tortabex.Deployment.OSAL.CommonLogic.Providers
             if (!string.IsNullOrEmpty(file)
                 && (!readOnly || File.Exists(file)))
             {
-                var hive = new RegistrationHive(file, readOnly, Path.GetDirectoryName(file));
-                return hive;
+                return new RegistrationHive(file, readOnly, Path.GetDirectoryName(file));
             }
             return null;
         }
@@ -452,7 +451,7 @@ namespace Tortabex.Deployment.OSAL.CommonLogic.Providers
                 using (var registrationHive = OpenHive(registryProfile, true))
                 {
                     var product = registrationHive.Products[productGuid];
-                    RegisteredProductInformations registeredInfos = new RegisteredProductInformations()
+                    return new RegisteredProductInformations()
                     {
                         Author = product.ProductAuthor,
                         Company = product.ProductCompany,
@@ -468,7 +467,6 @@ namespace Tortabex.Deployment.OSAL.CommonLogic.Providers
                         CmdLine_Modify = product.CmdLine_Modify,
                         CmdLine_ReInstall = product.CmdLine_ReInstall,
                     };
-                    return registeredInfos;
                 }
             }
             finally

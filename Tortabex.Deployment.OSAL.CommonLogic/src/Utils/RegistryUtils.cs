@@ -88,8 +88,7 @@ namespace Tortabex.Deployment.OSAL.CommonLogic.Utils
             ParseRegistryKey(path, out _hive, out _path);
             if (string.IsNullOrEmpty(_path))
                 return _hive;
-            RegistryKey _res = _hive.OpenSubKey(_path, writable);
-            return _res;
+            return _hive.OpenSubKey(_path, writable);
         }
 
         private RegistryKey CreateSubKey(string path)
