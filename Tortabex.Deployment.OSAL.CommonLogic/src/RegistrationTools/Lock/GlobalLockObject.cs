@@ -13,7 +13,7 @@ namespace Tortabex.Deployment.OSAL.CommonLogic.RegistrationTools.Lock
 
         public GlobalLockManager Manager { get; private set; }
         int disposed = 0;
-        public GlobalLockObject(GlobalLockManager manager, int timeout = -1)
+        public GlobalLockObject(GlobalLockManager manager, int timeout = Timeout.Infinite)
         {
             if (manager == null)
                 throw new ArgumentNullException("manager");
