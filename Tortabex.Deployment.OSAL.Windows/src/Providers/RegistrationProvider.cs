@@ -45,13 +45,13 @@ namespace Tortabex.Deployment.OSAL.Windows.Providers
         {
             Product product;
             Guid productGuid;
-            bool s_admin;
+            bool admin;
             RegisteredProductInformations registrationInfos;
             UninstallInformations informations;
-            string launcherPath_tmp_1;
-            string cmdLinePath_tmp_1;
-            string launcherPath_tmp_2;
-            string cmdLinePath_tmp_2;
+            string uninstallLauncherPath;
+            string uninstallCmdLinePath;
+            string modifyLauncherPath;
+            string modifyCmdLinePath;
 
 
             if (obj_product == null)
@@ -63,9 +63,9 @@ namespace Tortabex.Deployment.OSAL.Windows.Providers
             if (productGuid == Guid.Empty)
                 throw new ArgumentNullException("productGuid");
 
-            // s_admin, returned here, selects which entry NativeUtils reads and writes later in
+            // admin, returned here, selects which entry NativeUtils reads and writes later in
             // this method.
-            if (!IsProductRegistered(productGuid, out s_admin))
+            if (!IsProductRegistered(productGuid, out admin))
                 throw new ProductNotInstalledException(productGuid.ToString());
 
             registrationInfos = GetRegisteredInfos(productGuid);
@@ -74,7 +74,7 @@ namespace Tortabex.Deployment.OSAL.Windows.Providers
 
             // An existing entry is reused as is, so only the requested action strings change. A
             // new entry is built from the product's data.
-            if (!NativeUtils.IsRegisteredApplicationUninstall(s_admin, productGuid, out informations))
+            if (!NativeUtils.IsRegisteredApplicationUninstall(admin, productGuid, out informations))
             {
                 informations = new UninstallInformations();
 
@@ -107,10 +107,10 @@ namespace Tortabex.Deployment.OSAL.Windows.Providers
                 //Create management launcher cmdline config file if necessary
                 if (!String.IsNullOrEmpty(cmdLine))
                 {
-                    launcherPath_tmp_1 = GetLauncherPath(registrationInfos, ProductUserAction.UnInstall);
-                    cmdLinePath_tmp_1 = Path.ChangeExtension(launcherPath_tmp_1, ".cmdline");
+                    uninstallLauncherPath = GetLauncherPath(registrationInfos, ProductUserAction.UnInstall);
+                    uninstallCmdLinePath = Path.ChangeExtension(uninstallLauncherPath, ".cmdline");
 
-                    using (FileStream fs = new FileStream(cmdLinePath_tmp_1, FileMode.Create))
+                    using (FileStream fs = new FileStream(uninstallCmdLinePath, FileMode.Create))
                     {
                         using (StreamWriter sw = new StreamWriter(fs))
                         {
@@ -141,10 +141,10 @@ namespace Tortabex.Deployment.OSAL.Windows.Providers
                 //Create management launcher cmdline config file if necessary
                 if (!String.IsNullOrEmpty(cmdLine))
                 {
-                    launcherPath_tmp_2 = GetLauncherPath(registrationInfos, ProductUserAction.Modify);
-                    cmdLinePath_tmp_2 = Path.ChangeExtension(launcherPath_tmp_2, ".cmdline");
+                    modifyLauncherPath = GetLauncherPath(registrationInfos, ProductUserAction.Modify);
+                    modifyCmdLinePath = Path.ChangeExtension(modifyLauncherPath, ".cmdline");
 
-                    using (FileStream fs = new FileStream(cmdLinePath_tmp_2, FileMode.Create))
+                    using (FileStream fs = new FileStream(modifyCmdLinePath, FileMode.Create))
                     {
                         using (StreamWriter sw = new StreamWriter(fs))
                         {
@@ -165,7 +165,7 @@ namespace Tortabex.Deployment.OSAL.Windows.Providers
 
             // Writes the entry whatever the flags were, including a new entry when no flag
             // matched.
-            NativeUtils.RegisterApplicationUninstall(s_admin, productGuid, informations);
+            NativeUtils.RegisterApplicationUninstall(admin, productGuid, informations);
         }
 
         /// <summary>
@@ -175,17 +175,17 @@ namespace Tortabex.Deployment.OSAL.Windows.Providers
         /// </summary>
         public override void UnRegisterProductAction(Guid productGuid, ProductUserAction action)
         {
-            bool s_admin;
+            bool admin;
             UninstallInformations informations;
 
             if (productGuid == Guid.Empty)
                 throw new ArgumentNullException("productGuid");
 
-            if (!IsProductRegistered(productGuid, out s_admin))
+            if (!IsProductRegistered(productGuid, out admin))
                 throw new ProductNotInstalledException(productGuid.ToString());
 
 
-            if (NativeUtils.IsRegisteredApplicationUninstall(s_admin, productGuid, out informations))
+            if (NativeUtils.IsRegisteredApplicationUninstall(admin, productGuid, out informations))
             {
                 if ((action & ProductUserAction.UnInstall) == ProductUserAction.UnInstall)
                 {
@@ -205,12 +205,12 @@ namespace Tortabex.Deployment.OSAL.Windows.Providers
                 {
 
                     //Total deletion
-                    NativeUtils.UnRegisterApplicationUninstall(s_admin, productGuid);
+                    NativeUtils.UnRegisterApplicationUninstall(admin, productGuid);
 
                 }
                 else
                 {
-                    NativeUtils.RegisterApplicationUninstall(s_admin, productGuid, informations);
+                    NativeUtils.RegisterApplicationUninstall(admin, productGuid, informations);
 
                 }
 
@@ -418,15 +418,15 @@ namespace Tortabex.Deployment.OSAL.Windows.Providers
             // Tries DS_Unist0.bat, DS_Unist1.bat and so on, and returns the first name that does
             // not exist yet.
             int idx = 0;
-            string storageFolder = "";
+            string batPath = "";
             do
             {
-                storageFolder = string.Format("{0}\\DS_Unist{1}.bat", tmp_dir, idx.ToString());
+                batPath = string.Format("{0}\\DS_Unist{1}.bat", tmp_dir, idx.ToString());
                 idx++;
-            } while (File.Exists(storageFolder));
+            } while (File.Exists(batPath));
 
 
-            return storageFolder;
+            return batPath;
         }
 
         #endregion
