@@ -153,8 +153,7 @@ namespace Tortabex.Deployment.RuntimeManager
             get
             {
                 if (!Directory.Exists(BaseDirectory)) return new Version[] { };
-                List<Version> ret = LoadVersionsList();
-                return ret.ToArray();
+                return LoadVersionsList().ToArray();
             }
         }
 
@@ -403,7 +402,7 @@ namespace Tortabex.Deployment.RuntimeManager
                     if (fi.Length != file.Size) throw new InvalidRuntimeException(string.Format("La taille {0} enregistrée ne correspond pas à la taille trouvée {1} pour le fichier {2}", file.Size, fi.Length, file.AbsolutePath));
                     // LoadFile loads from the exact path; loading the same path again returns the
                     // already loaded assembly.
-                    Assembly asm = Assembly.LoadFile(file.AbsolutePath);
+                    Assembly.LoadFile(file.AbsolutePath);
                 }
             }
         }
