@@ -278,8 +278,8 @@ namespace Tortabex.Deployment.WizardWorkflows.Provider
             Manager.MainProduct.FeaturesManager.GetDefaultFeature(ProductSourceMode.InstalledProduct).PropertiesKey["Applied"].setValue(false);
 
             var mgr = Manager.MainProduct.FeaturesManager;
-            var g = mgr.FindRootFeature(ProductSourceMode.InstalledProduct, "Custom");
-            SaveAppliedFeaturesStateFromInstalled(g.Children);
+            var customRoot = mgr.FindRootFeature(ProductSourceMode.InstalledProduct, "Custom");
+            SaveAppliedFeaturesStateFromInstalled(customRoot.Children);
         }
 
         private void SaveAppliedFeaturesStateFromInstalled(IEnumerable<Tortabex.Deployment.Package.Features.Feature> features)
