@@ -250,13 +250,11 @@ namespace Tortabex.Deployment.WizardWorkflows
     private WorkflowStepSingle<WizardWorkflowItem> CreateConditionStep(WizardWorkflowDescriptor descriptor, WorkflowStepConditional_ConditionEval condition,
                                                                       WorkflowStepSingle<WizardWorkflowItem> ifTrue, WorkflowStepSingle<WizardWorkflowItem> ifFalse)
     {
-      WorkflowStepConditional<WizardWorkflowItem> result = new WorkflowStepConditional<WizardWorkflowItem>(condition, descriptor)
+      return new WorkflowStepConditional<WizardWorkflowItem>(condition, descriptor)
       {
         IfFalse = ifFalse,
         IfTrue = ifTrue
       };
-
-      return result;
     }
   }
 }
