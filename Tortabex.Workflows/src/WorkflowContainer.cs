@@ -192,11 +192,11 @@ namespace Tortabex.Workflows
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        protected virtual void RaisePropertyChanged(string p)
+        protected virtual void RaisePropertyChanged(string propertyName)
         {
             var h = PropertyChanged;
             if (h != null)
-                h(this, new PropertyChangedEventArgs(p));
+                h(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 }

@@ -257,12 +257,12 @@ namespace Tortabex.Workflows
         /// This is the single hook through which every property change notification passes, so
         /// overriding it can intercept all of them, as the step list does.
         /// </summary>
-        protected virtual void RaisePropertyChanged(string p)
+        protected virtual void RaisePropertyChanged(string propertyName)
         {
             // The handler is copied to a local for the same reason as the command events.
             var h = PropertyChanged;
             if (h != null)
-                h(this, new PropertyChangedEventArgs(p));
+                h(this, new PropertyChangedEventArgs(propertyName));
         }
 
         #endregion

@@ -60,10 +60,10 @@ namespace Tortabex.Workflows
         /// list. Instead it uses a Next or Previous change, or an empty name, to copy the list's
         /// own links onto its end children.
         /// </summary>
-        protected override void RaisePropertyChanged(string p)
+        protected override void RaisePropertyChanged(string propertyName)
         {
             // fix for first/last elements:
-            if (string.IsNullOrEmpty(p) || p == "Next" || p == "Previous")
+            if (string.IsNullOrEmpty(propertyName) || propertyName == "Next" || propertyName == "Previous")
             {
                 UpdatePreviousAndNextState();
             }
