@@ -232,10 +232,8 @@ namespace Tortabex.Deployment.Installers.Packages
         /// </summary>
         public void UnRegisterProduct()
         {
-            // Captured before the state changes below; ProductGuid itself is never changed.
-            var pId = ProductGuid;
             Trace.WriteLine(String.Format("UnRegisterProduct, Guid:{0}, Name:{1}, Target:{2}", ProductGuid, DefaultProduct.ProductName, DefaultProduct.TargetPath));
-            OSALProvider.PlatformProvider.RegistrationProvider.UnRegisterProduct(pId);
+            OSALProvider.PlatformProvider.RegistrationProvider.UnRegisterProduct(ProductGuid);
             InstalledProduct = null;
             if (SourceProduct == null)
                 InstallationPackage.RemoveLoadedProduct(this);
