@@ -9,8 +9,8 @@ using Xunit;
 namespace Tortabex.Tests
 {
     /// <summary>
-    /// The OS abstraction (Tortabex.Deployment.OSAL) and its common providers (Tortabex.Deployment.OSAL.CommonLogic): path items, path templates, the
-    /// registration lock.
+    /// The OS abstraction (Tortabex.Deployment.OSAL) and its common providers
+    /// (Tortabex.Deployment.OSAL.CommonLogic): path items, path templates, the registration lock.
     /// </summary>
     public class OsalTests
     {
